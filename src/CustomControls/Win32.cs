@@ -1,0 +1,9 @@
+namespace Weltalor.CustomControls
+{
+    /// <summary>
+    /// Holds no members, so it adds no behavior of its own.
+    /// </summary>
+    class Win32
+    {
+    }
+}
