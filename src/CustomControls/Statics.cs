@@ -146,7 +146,15 @@ namespace Weltalor.CustomControls
 			// cbSize has to hold the struct size before the call, or GetComboBoxInfo does not fill
 			// the struct.
 			info.cbSize = Marshal.SizeOf(typeof(COMBOBOXINFO));
-			GetComboBoxInfo(cbox.Handle, ref info);
+			try
+			{
+				GetComboBoxInfo(cbox.Handle, ref info);
+			}
+			catch (EntryPointNotFoundException)
+			{
+				// Mono has no user32: its combo box button is as wide as a vertical scroll bar.
+				return SystemInformation.VerticalScrollBarWidth;
+			}
 
 			int buttonWidth = info.rcButton._Right - info.rcButton._Left;
 			// A width of zero or less means the info was not retrieved, and this throws instead of

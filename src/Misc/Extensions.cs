@@ -403,7 +403,7 @@ namespace Weltalor.Misc
         /// <summary>
         /// Builds by repeated concatenation, which is quadratic in count.
         /// </summary>
-        public static string FillUp(char ch, int count)
+        public static string FillUp(this char ch, int count)
         {
             var s = "";
             for (var i = 0; i < count; i++) s += ch;
@@ -519,7 +519,7 @@ namespace Weltalor.Misc
                 serializer.Serialize(stream, obj);
             }
         }
-        public static object LoadFromXml(string filename, Type objectType)
+        public static object LoadFromXml(this string filename, Type objectType)
         {
             // A missing file and a failed read both yield null; errors are logged, not thrown.
             if (!File.Exists(filename)) return null;

@@ -428,7 +428,7 @@ namespace Weltalor.Shapes {
 				// sorts first.
 				a1 -= sOrientationAngle; a2 -= sOrientationAngle;
 
-				if (sSweepDirection == HCircle.SweepDirection.CCW)
+				if (sSweepDirection == HCircle.SweepDirection.CounterClockWise)
 				{
 					// Folds the angle into [0, 2π); clockwise circles negate it first, for example
 					// π/2 becomes 3π/2.

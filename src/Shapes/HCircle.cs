@@ -493,13 +493,13 @@ namespace Weltalor.Shapes
 			double oldAngle = MathSG.CalculateAngle(centerOld, markerOld);
 			double newAngle = MathSG.CalculateAngle(mCenter, markerNew);
 
-			oldAngle = (oldAngle - mOrientationAngle + MathSG.DPIx2) % MathSG.DPIx2;
-			newAngle = (newAngle - mOrientationAngle + MathSG.DPIx2) % MathSG.DPIx2;
+			oldAngle = (oldAngle - mOrientationAngle + PIx2) % PIx2;
+			newAngle = (newAngle - mOrientationAngle + PIx2) % PIx2;
 
 			// Maps the angle into [-pi, pi) around the orientation, so a crossing shows up as a
 			// change of sign.
-			oldAngle = Math.PI - (MathSG.DPIx2 - (((oldAngle + Math.PI) % MathSG.DPIx2))) % PIx2;
-			newAngle = Math.PI - (MathSG.DPIx2 - (((newAngle + Math.PI) % MathSG.DPIx2))) % MathSG.DPIx2;
+			oldAngle = Math.PI - (PIx2 - (((oldAngle + Math.PI) % PIx2))) % PIx2;
+			newAngle = Math.PI - (PIx2 - (((newAngle + Math.PI) % PIx2))) % PIx2;
 
 			// A jump of pi or more means the marker passed the opposite side, not the orientation,
 			// so nothing rotates.
@@ -692,7 +692,7 @@ namespace Weltalor.Shapes
 			// if has independent center or ZeroDotPoint selected
 			if (mCreationType == CreationType.Independent || center == mCenter)
 			{
-				mOrientationAngle = (mOrientationAngle + angle) % MathSG.DPIx2;
+				mOrientationAngle = (mOrientationAngle + angle) % PIx2;
 				mCenter = mCenter.RotatePoint(sin, cos, center);
 
 				foreach (HFinitePoint s in mSuccessors)

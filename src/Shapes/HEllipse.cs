@@ -315,6 +315,24 @@ namespace Weltalor.Shapes
         {
         }
 
+        override public void Rotate(float angle, float sin, float cos, PointF center)
+        {
+        }
+
+        public override void MouseDown(MouseEventArgs e)
+        {
+            mDrawing = true;
+        }
+
+        public override void MouseMove(MouseEventArgs e)
+        {
+        }
+
+        public override void MouseUp(MouseEventArgs e)
+        {
+            mDrawing = false;
+        }
+
         override public void HardScale(float kx, float ky, PointF center)
         {
             // Axes and radii are derived again from the current O, A and B rather than by scaling

@@ -10,9 +10,7 @@ using System.Windows.Forms;
 using Weltalor.Localization;
 using Weltalor.CustomControls.PropertyGridX;
 using Weltalor.Shapes.GuiVerbs;
-using Weltalor.CustomControls.PropertyGridX.Type_Editors;
 using Weltalor.Misc;
-using Weltalor.OBT;
 
 #endregion
 
@@ -519,7 +517,7 @@ namespace Weltalor.Shapes
         {
             // Points with no visibility cannot be picked. The hit radius is sAcceptableDist, 4
             // pixels, whatever the point's size.
-            if (mVisible == ShapeVisibility.None)
+            if (mVisible == ShapeVisibility.Invisible)
                 return false;
             return ((mP.X - x) * (mP.X - x) + (mP.Y - y) * (mP.Y - y)) <= (sAcceptableDist * sAcceptableDist);
         }
@@ -1358,7 +1356,7 @@ namespace Weltalor.Shapes
 
         public override bool IsRubberBandCaught(Rectangle rect)
         {
-            return mP.X.IsBetweenEpsilon(rect.Left, rect.Right) && mP.Y.IsBetweenEpsilon(rect.Top, rect.Bottom);
+            return mP.X.IsBetweenEpsilon(rect.Left, rect.Right, 0.0001f) && mP.Y.IsBetweenEpsilon(rect.Top, rect.Bottom, 0.0001f);
         }
     }
 }

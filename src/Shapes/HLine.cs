@@ -1033,7 +1033,7 @@ namespace Weltalor.Shapes
         public override bool HitTest(float x, float y)
         {
             int i = GetSegment(new PointF(x, y));
-            if (mStyles[i].Color.IsTransparent() || mVisible == ShapeVisibility.NotVisible) return false;
+            if (mStyles[i].Color.IsTransparent() || mVisible == ShapeVisibility.Invisible) return false;
 
             //ax + by + C = 0
             float a = mP1.X - mP2.X, b = mP1.Y - mP2.Y;

@@ -29,7 +29,7 @@ namespace Weltalor.Solving
                         HLine test = null, test2 = null;
                         // The vestige line is tested first because it is a full line. Only when it
                         // meets the other contour twice is the finite edge segment examined.
-                        int howMuchIntersections = Util.IntersectLineWithContourWithCount(Vestiges[i], otherHedron.ContourLines, otherHedron.ContourPoints, ref p1, ref p2, ref test, ref test2);
+                        int howMuchIntersections = Utils.IntersectLineWithContourWithCount(Vestiges[i], otherHedron.ContourLines, otherHedron.ContourPoints, ref p1, ref p2, ref test, ref test2);
                         if (howMuchIntersections == 2)
                         {
                             // The edge is processed unless it has exactly one puncture and the two

@@ -156,7 +156,7 @@ namespace Weltalor.Solving
                     frm.Comments = Strings.TwoPyramids.MainLineParallel(tPi_Mu, t1, null, pyrMu, pyrPi, pMu_t, pPi_t);
                     
                     //Set style
-                    tPi_Mu.SetRayStyle((HFinitePoint)pMu_t, cSystem.ZAxis, System.Drawing.Pens.Transparent);
+                    tPi_Mu.SetRayStyle((HFinitePoint)pMu_t, cSystem.ZAxis, System.Drawing.Pens.Transparent, false);
                     t1.Visibility = ShapeVisibility.Invisible;
                     if (!pyrMu.IsPyramidPoint(pyrMu.Apex.P1) && !pyrPi.IsPyramidPoint(pyrMu.Apex.P1))
                         pyrMu.Apex.P1.Visibility = ShapeVisibility.Invisible;
@@ -170,7 +170,7 @@ namespace Weltalor.Solving
                     //    and P2 ----- || -------------- Y
                     
                     //Take existing Mu-Pi line, remove it's label and set it's style
-                    tPi_Mu = pyrMu.Apex.P.GetAncestorLine();
+                    tPi_Mu = pyrMu.Apex.P.GetAncestorLine(0);
                     tPi_Mu.Label = "t′";
                     tPi_Mu.SetAllStyles(mINFO.SystemInfo.Pen);
                     tPi_Mu.Visibility = ShapeVisibility.Visible;
@@ -191,7 +191,7 @@ namespace Weltalor.Solving
                     // on the point shows only "M′t".
                     pMu_t.Label = "M′t";
                     //Set style
-                    tPi_Mu.SetRayStyle((HFinitePoint)pMu_t, cSystem.ZAxis, System.Drawing.Pens.Transparent);
+                    tPi_Mu.SetRayStyle((HFinitePoint)pMu_t, cSystem.ZAxis, System.Drawing.Pens.Transparent, false);
                     // P1 is reused here as M′t, so it must not be hidden with the other first
                     // projections. Hiding it would also hide the trace point the solving passes
                     // rely on.

@@ -169,7 +169,7 @@ namespace Weltalor.Solving
                         // In this case t′ is drawn as a ray from the finite main point toward the
                         // infinite one. The z-axis is passed to SetRayStyle, and the transparent
                         // pen is used for the part that should not show.
-                        joinApexesLine.SetRayStyle((HFinitePoint)mainLinePoint1, cSystem.ZAxis, Pens.Transparent); // Set ray style for M->S (M->M∞ in this particular case)
+                        joinApexesLine.SetRayStyle((HFinitePoint)mainLinePoint1, cSystem.ZAxis, Pens.Transparent, false); // Set ray style for M->S (M->M∞ in this particular case)
                         mainLine1.Visibility = ShapeVisibility.Invisible; // Make line t1 invisible;
 
                         // Make images M1_ and N1_ invisible if apexes are not a part of the pyramids
@@ -218,7 +218,7 @@ namespace Weltalor.Solving
 
                         mainLinePoint1.Label = "M′t";
 
-                        joinApexesLine.SetRayStyle((HFinitePoint)mainLinePoint1, cSystem.ZAxis, Pens.Transparent); // Set ray style for M->S (M->M∞ in this particular case)
+                        joinApexesLine.SetRayStyle((HFinitePoint)mainLinePoint1, cSystem.ZAxis, Pens.Transparent, false); // Set ray style for M->S (M->M∞ in this particular case)
 
                         // Make images M1_ and N1_ invisible if apexes are not a part of the pyramids
                         if (!pyrMu.IsPyramidPoint(pyrMu.Apex.P1) && !pyrNu.IsPyramidPoint(pyrMu.Apex.P1) && pyrMu.Apex.P1 != mainLinePoint1)
@@ -356,7 +356,7 @@ namespace Weltalor.Solving
 
             // mSOLVING_DATA is static shared state read during solving, so it must be replaced
             // here before the first pass to avoid carrying data over from a previous problem.
-            mSOLVING_DATA = new SolvingData(cSystem, pyrMu, pyrNu, punctureTable);
+            mSOLVING_DATA = new SolvingData(cSystem, pyrMu, pyrNu, punctureTable, null);
 
             int lineCounter = 1;
             Pen Aux1 = mINFO.Pen_Aux1;
@@ -534,7 +534,7 @@ namespace Weltalor.Solving
 
             var punctureTable = new PunctureTable(pyrMu1, pyrMu2);
 
-            mSOLVING_DATA = new SolvingData(cSystem, pyrMu1, pyrMu2, punctureTable);
+            mSOLVING_DATA = new SolvingData(cSystem, pyrMu1, pyrMu2, punctureTable, null);
 
             int lineCounter = 0;
 

@@ -36,21 +36,21 @@ namespace Weltalor.Solving
             // and its crossing with the X axis anchors n.
             if (N.Z == 0f)
             {
-                m = HLine.CreateParallel(prismNu.PostLines[0], Mg.P, "m" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                m = HLine.CreateParallel(prismNu.PostLines[0], Mg.P, "m" + Chars.Alpha, mINFO.SystemInfo.Pen);
                 allShapes.Add(m);
 
-                var point_Xa = new HFinitePoint(m, cSystem.XAxis, "X" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
+                var point_Xa = new HFinitePoint(m, cSystem.XAxis, "X" + Chars.Alpha, mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
                 allShapes.Add(point_Xa);
 
                 // Both directions have a zero component here, so n is also a parallel line and no
                 // extra construction is needed.
                 if (M.Y == 0f)
                 {
-                    n = HLine.CreateParallel(prismMu.PostLines[0], point_Xa, "n" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                    n = HLine.CreateParallel(prismMu.PostLines[0], point_Xa, "n" + Chars.Alpha, mINFO.SystemInfo.Pen);
                     allShapes.Add(n);
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundBothParallel(GreekLittleLetterAlpha.ToString(), prismMu, prismNu, m,
+                    initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundBothParallel(Chars.Alpha.ToString(), prismMu, prismNu, m,
                         n, cSystem.XAxis, point_Xa);
                 }
                 else if (N.X == 0f)
@@ -61,11 +61,11 @@ namespace Weltalor.Solving
                     // The label is appended, so it changes the shared point itself, not a copy.
                     M2_.Label += " ≡ N" + '′' + "g";
 
-                    n = new HLine(point_Xa, M2_, "n" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                    n = new HLine(point_Xa, M2_, "n" + Chars.Alpha, mINFO.SystemInfo.Pen);
                     allShapes.Add(n);
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, GreekLittleLetterAlpha.ToString(), prismMu, prismNu,
+                    initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, Chars.Alpha.ToString(), prismMu, prismNu,
                         M2_, m, n, cSystem.YAxis, point_Xa);
                 }
                 else
@@ -87,21 +87,21 @@ namespace Weltalor.Solving
                     var point_N_ag_TransformTo_Y = new HFinitePoint(line_n_ag, line_g2, Chars.Primify("N'g"), mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
                     allShapes.Add(line_g2, point_N_ag_TransformTo_Y);
 
-                    n = new HLine(point_N_ag_TransformTo_Y, point_Xa, "n" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                    n = new HLine(point_N_ag_TransformTo_Y, point_Xa, "n" + Chars.Alpha, mINFO.SystemInfo.Pen);
                     allShapes.Add(n);
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
                     initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(
-                        line_n_ag, line_g2, GreekLittleLetterAlpha.ToString(), prismNu, prismMu, point_N_ag_TransformTo_Y, n, m,
+                        line_n_ag, line_g2, Chars.Alpha.ToString(), prismNu, prismMu, point_N_ag_TransformTo_Y, n, m,
                         cSystem.XAxis, point_Xa);
                 }
             }
             else if (M.Y == 0f)
             {
-                n = HLine.CreateParallel(prismMu.PostLines[0], Mag.P, "n" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                n = HLine.CreateParallel(prismMu.PostLines[0], Mag.P, "n" + Chars.Alpha, mINFO.SystemInfo.Pen);
                 allShapes.Add(n);
 
-                var point_Xa = new HFinitePoint(n, cSystem.XAxis, "X" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
+                var point_Xa = new HFinitePoint(n, cSystem.XAxis, "X" + Chars.Alpha, mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
                 allShapes.Add(point_Xa);
 
                 if (M.X == 0f)
@@ -109,11 +109,11 @@ namespace Weltalor.Solving
                     HFinitePoint N2ag = Nag.P1;
                     N2ag.Label += " ≡ M" + '′' + "g";
 
-                    m = new HLine(point_Xa, N2ag, "m" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                    m = new HLine(point_Xa, N2ag, "m" + Chars.Alpha, mINFO.SystemInfo.Pen);
                     allShapes.Add(m);
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, GreekLittleLetterAlpha.ToString(), prismMu, prismNu,
+                    initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, Chars.Alpha.ToString(), prismMu, prismNu,
                         N2ag, m, n, cSystem.YAxis, point_Xa);
                 }
                 else
@@ -128,12 +128,12 @@ namespace Weltalor.Solving
                     var point_M_ag_TransformTo_X = new HFinitePoint(line_m, line_g1, Chars.Primify("M'g"), mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
                     allShapes.Add(line_g1, point_M_ag_TransformTo_X);
 
-                    m = new HLine(point_M_ag_TransformTo_X, point_Xa, "m" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                    m = new HLine(point_M_ag_TransformTo_X, point_Xa, "m" + Chars.Alpha, mINFO.SystemInfo.Pen);
                     allShapes.Add(m);
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
                     initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(line_m, line_g1,
-                        GreekLittleLetterAlpha.ToString(), prismMu, prismNu, point_M_ag_TransformTo_X, m, n, cSystem.YAxis,
+                        Chars.Alpha.ToString(), prismMu, prismNu, point_M_ag_TransformTo_X, m, n, cSystem.YAxis,
                         point_Xa);
 
                     // ths whole line is invisible, but we have to mention it since
@@ -156,11 +156,11 @@ namespace Weltalor.Solving
                 var line_g1_ = HLine.CreateParallel(line_, Ng.P1, "g1", mINFO.SystemInfo.Pen);
                 var PointM1 = new HFinitePoint(line_g_Prim, line_g1_, Chars.Primify("M'g"), mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
 
-                m = new HLine(Mg.P, PointM1, "m" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                m = new HLine(Mg.P, PointM1, "m" + Chars.Alpha, mINFO.SystemInfo.Pen);
                 allShapes.Add(line_, line_g1_, PointM1, m);
 
                 // Xa is shared by m and n, so m must be built before n.
-                var Xa = new HFinitePoint(m, cSystem.XAxis, "X" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
+                var Xa = new HFinitePoint(m, cSystem.XAxis, "X" + Chars.Alpha, mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
                 allShapes.Add(Xa);
 
                 // These second projections must exist before line_2 and g2 read their P2 points.
@@ -174,11 +174,11 @@ namespace Weltalor.Solving
                 var PointN2 = new HFinitePoint(line_g_Prim, line_g2_, "Ng2", mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
                 allShapes.Add(line_2, line_g2_, PointN2);
 
-                n = new HLine(Xa, PointN2, "n" + GreekLittleLetterAlpha, mINFO.SystemInfo.Pen);
+                n = new HLine(Xa, PointN2, "n" + Chars.Alpha, mINFO.SystemInfo.Pen);
                 allShapes.Add(n);
 
                 Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                initialComments.Comments = Solver.Strings.TwoPrisms.MainLine(line_g_Prim, line_g1_, line_g2_, GreekLittleLetterAlpha.ToString(),
+                initialComments.Comments = Solver.Strings.TwoPrisms.MainLine(line_g_Prim, line_g1_, line_g2_, Chars.Alpha.ToString(),
                     prismMu, prismNu, PointM1, PointN2, m, n, cSystem.XAxis, Xa);
 
                 // auxiliary shapes are only used for calculations, so they are hidden

@@ -544,7 +544,7 @@ namespace Weltalor.Solving
 							Point other;
 							// The same variable receives both out values because only the
 							// visibility result is used here.
-							Pen linePen = this.IsConnectionVisible(graph[i], graph[ii], out other, out other, this.mHedra1, this.mHedra2)
+							Pen linePen = IsConnectionVisible(graph[i], graph[ii], out other, out other, this.mHedra1, this.mHedra2)
 								? penNormal
 								: penInvisibles;
 

@@ -7,7 +7,6 @@ using Weltalor.Misc;
 using System;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
-using Weltalor.Shapes.Handling;
 using System.Runtime.Serialization.Formatters.Soap;
 namespace Weltalor.Solving
 {
@@ -564,7 +563,7 @@ namespace Weltalor.Solving
             public void GetUsedValues(List<float> usingX, List<float> usingY, List<float> usingZ)
             {
                 // For a regular solid, only the base points and A0 are collected.
-                if (Type == SolvingInfoCollection.HedraType.RegularHedra)
+                if (Type == SolvingInfoCollection.HedraType.Pyramid)
                 {
                     for (int j = 0; j < SidesCount; j++)
                     {

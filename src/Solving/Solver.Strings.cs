@@ -1,5 +1,3 @@
-using Weltalor.Generic;
-using Weltalor.Hedron;
 using Weltalor.Misc;
 using Weltalor.Shapes;
 using System;

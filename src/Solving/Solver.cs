@@ -9,7 +9,6 @@ using Weltalor.Replaying;
 
 namespace Weltalor.Solving
 {
-    using GeometricalObject;
 
     public static partial class Solver
     {

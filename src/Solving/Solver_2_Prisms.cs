@@ -3,10 +3,6 @@ using System.Linq;
 using Weltalor.Misc;
 using Weltalor.Shapes;
 using Weltalor.Replaying;
-using Weltalor.Solver.Strings;
-using Weltalor.Solver.Strings.Math3D;
-using Weltalor.CoordLabels;
-using Weltalor.Dialogs;
 using System.Windows.Forms;
 using System.Drawing;
 
@@ -118,7 +114,7 @@ namespace Weltalor.Solving
                     allShapes.Add(lMoveDir);
 
                     Frame = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    Frame.Comments = TwoPrisms.SigmaPlaneFoundBothParallel("" + 'α', prismMu, prismPi, lNormal, lMoveDir, cSystem.YAxis, yAlpha);
+                    Frame.Comments = Strings.TwoPrisms.SigmaPlaneFoundBothParallel("" + 'α', prismMu, prismPi, lNormal, lMoveDir, cSystem.YAxis, yAlpha);
                 }
                 else if (mDir.Y == 0)
                 {
@@ -132,7 +128,7 @@ namespace Weltalor.Solving
                     allShapes.Add(lMoveDir);
 
                     Frame = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    Frame.Comments = TwoPrisms.SigmaPlaneFoundOneParallel(null, null, "" + 'α', prismPi, prismMu, A3, lMoveDir, lNormal, cSystem.YAxis, yAlpha);
+                    Frame.Comments = Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, "" + 'α', prismPi, prismMu, A3, lMoveDir, lNormal, cSystem.YAxis, yAlpha);
                 }
                 else
                 {
@@ -157,7 +153,7 @@ namespace Weltalor.Solving
                     allShapes.Add(lMoveDir);
 
                     Frame = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    Frame.Comments = TwoPrisms.SigmaPlaneFoundOneParallel(gPrime, lGPrime, "" + 'α', prismPi, prismMu, PgPrime, lMoveDir, lNormal, cSystem.YAxis, yAlpha);
+                    Frame.Comments = Strings.TwoPrisms.SigmaPlaneFoundOneParallel(gPrime, lGPrime, "" + 'α', prismPi, prismMu, PgPrime, lMoveDir, lNormal, cSystem.YAxis, yAlpha);
 
                     gPrime.Visibility = ShapeVisibility.Invisible; lGPrime.Visibility = ShapeVisibility.Invisible;
                     PgPrime.Visibility = ShapeVisibility.Invisible;
@@ -189,7 +185,7 @@ namespace Weltalor.Solving
                     allShapes.Add(lNormal);
 
                     Frame = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    Frame.Comments = TwoPrisms.SigmaPlaneFoundOneParallel(null, null, "" + 'α', prismMu, prismPi, A11, lNormal, lMoveDir, cSystem.YAxis, yAlpha);
+                    Frame.Comments = Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, "" + 'α', prismMu, prismPi, A11, lNormal, lMoveDir, cSystem.YAxis, yAlpha);
                 }
                 else
                 {
@@ -209,7 +205,7 @@ namespace Weltalor.Solving
                     allShapes.Add(lNormal);
 
                     Frame = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                    Frame.Comments = TwoPrisms.SigmaPlaneFoundOneParallel(gPrime, lGPrime, "" + 'α', prismMu, prismPi, M1gPrime, lNormal, lMoveDir, cSystem.YAxis, yAlpha);
+                    Frame.Comments = Strings.TwoPrisms.SigmaPlaneFoundOneParallel(gPrime, lGPrime, "" + 'α', prismMu, prismPi, M1gPrime, lNormal, lMoveDir, cSystem.YAxis, yAlpha);
 
                     gPrime.Visibility = ShapeVisibility.Invisible; lGPrime.Visibility = ShapeVisibility.Invisible;
                     M1gPrime.Visibility = ShapeVisibility.Invisible;
@@ -247,7 +243,7 @@ namespace Weltalor.Solving
                 allShapes.Add(lMoveDir);
 
                 Frame = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
-                Frame.Comments = TwoPrisms.MainLine(lProjGPrime, l3, lGPrime, "" + 'α', prismMu, prismPi, Mg, Pg2, lNormal, lMoveDir, cSystem.YAxis, YAlpha);
+                Frame.Comments = Strings.TwoPrisms.MainLine(lProjGPrime, l3, lGPrime, "" + 'α', prismMu, prismPi, Mg, Pg2, lNormal, lMoveDir, cSystem.YAxis, YAlpha);
 
                 // A.P3 stays visible only when it is a vertex of one of the prisms.
                 if (!prismMu.IsPrismPoint(A.P3) && !prismPi.IsPrismPoint(A.P3))
@@ -310,7 +306,7 @@ namespace Weltalor.Solving
             int fraIni = 1;
             // Replaces the commenter just built in SolvingData with a fresh instance holding the
             // same four arguments.
-            mSOLVING_DATA.Commenter = new TwoPrismsComments(prismMu, prismPi, lNormal, lMoveDir);
+            mSOLVING_DATA.Commenter = new Strings.TwoPrismsComments(prismMu, prismPi, lNormal, lMoveDir);
             ProcessOneWayHedraIntersection(prismMu, prismPi, lNormal, lMoveDir, mINFO.Pen_Aux1, mPunctures, allShapes, toMakeVisible,   cSystem.YAxis, cSystem.PtY, cSystem.Center,   cSystem.XAxis, cSystem.ZAxis, ref fraIni, ref FramesCount);
             // Reverse has to be set between the two passes: the second pass swaps the prisms and
             // the two traces, and its comments are worded for that swapped order.

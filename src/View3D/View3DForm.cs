@@ -440,7 +440,9 @@ namespace Weltalor.View3D
 		private void pictureBox1_Resize(object sender, EventArgs e)
 		{
 			InitGraphics();
-			ReDraw();
+			// Mono scales the form inside InitializeComponent, before any scene is loaded.
+			if (cbScenes.SelectedIndex != -1)
+				ReDraw();
 		}
 
 		private void cbScenes_SelectedIndexChanged(object sender, EventArgs e)

@@ -202,7 +202,10 @@ namespace Weltalor.CustomControls.ColorPicker
         protected override void OnSizeChanged(EventArgs e)
         {
             base.OnSizeChanged(e);
-            ResizeStuff();
+            // Mono scales the control inside InitializeComponent, before the constructor has set
+            // the images that ResizeStuff reads.
+            if (pBRainbow.BackgroundImage != null)
+                ResizeStuff();
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 
 using Weltalor.Shapes;
-using Weltalor.Geometry;
 using Weltalor.Localization;
 using Weltalor.CustomControls.PropertyGridX;
 
