@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Weltalor.Tests
 {
+    [Collection("UI")]
     public class MainWindowTests
     {
         [Fact]

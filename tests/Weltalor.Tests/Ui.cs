@@ -10,6 +10,20 @@ using Xunit;
 namespace Weltalor.Tests
 {
     /// <summary>
+    /// All tests share the one main window; it is disposed after them, so no window is left for
+    /// Mono's finalizers once X is gone.
+    /// </summary>
+    [CollectionDefinition("UI")]
+    public class UiCollection : ICollectionFixture<UiCollection>, IDisposable
+    {
+        public void Dispose()
+        {
+            foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                form.Dispose();
+        }
+    }
+
+    /// <summary>
     /// Drives the main window as a user would: its controls are found by name, mouse events are
     /// raised on the canvas and modal dialogs are answered from a timer.
     /// </summary>
