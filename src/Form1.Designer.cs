@@ -108,6 +108,8 @@ namespace Weltalor
             this.tsbMove.Text = "Премести";
             this.tsbRotate.Text = "Завърти";
             this.tsbScale.Text = "Мащаб";
+            this.styleSelector.Name = "styleSelector";
+            this.backColorPicker.Name = "backColorPicker";
             this.tschStyle.ToolTipText = "Молив за новите линии";
             this.tschBackColor.ToolTipText = "Цвят на фона";
             this.backColorPicker.SelectedColorChanged += new System.EventHandler(this.backColorPicker_SelectedColorChanged);

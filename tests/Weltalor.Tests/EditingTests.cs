@@ -1,0 +1,210 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using Weltalor.CustomControls;
+using Weltalor.CustomControls.ColorPicker;
+using Weltalor.CustomControls.PropertyGridX;
+using Weltalor.Shapes;
+using Weltalor.ShapesTreeView;
+using Xunit;
+
+namespace Weltalor.Tests
+{
+    [Collection("UI")]
+    public class EditingTests
+    {
+        private static HFinitePoint PointAt(int x, int y)
+        {
+            Ui.Click("tsbPoint");
+            Ui.ClickAt(x, y);
+            return ListWrapper.mShapes.OfType<HFinitePoint>().Last();
+        }
+
+        private static HLine LineThrough(int x1, int y1, int x2, int y2)
+        {
+            Ui.Click("tsbLine2P");
+            Ui.ClickAt(x1, y1);
+            Ui.ClickAt(x2, y2);
+            return ListWrapper.mShapes.OfType<HLine>().Last();
+        }
+
+        private static TreeView Tree
+        {
+            get { return Ui.Find<TreeView>("treeView1"); }
+        }
+
+        private static PropertyGridX Grid
+        {
+            get { return Ui.Find<PropertyGridX>("propertyGridX"); }
+        }
+
+        private static void Verb(string text)
+        {
+            var link = AllControls(Grid).OfType<LinkLabel>().First(l => l.Text == text);
+            Ui.Raise(link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs(link.Links[0]));
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> AllControls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (var grandChild in AllControls(child))
+                    yield return grandChild;
+            }
+        }
+
+        [Fact]
+        public void SelectionFollowsClicksTheRubberBandAndTheTree()
+        {
+            Ui.NewForm();
+            var a = PointAt(100, 100);
+            var b = PointAt(300, 300);
+            var c = PointAt(120, 140);
+
+            Ui.Click("tsbSelect");
+            Ui.ClickAt(300, 300);
+            Assert.Equal(new HShapeAbstract[] { b }, Grid.SelectedObjects);
+            Assert.True(Tree.Nodes.Cast<ShapeNode>().Single(n => n.Shape == b).IsShapeNodeSelected);
+
+            Ui.Drag(90, 90, 200, 200);
+            Assert.Equal(new HShapeAbstract[] { a, c }, ListWrapper.SelectedShapes_Get());
+            Assert.False(b.Selected);
+            Assert.False(Tree.Nodes.Cast<ShapeNode>().Single(n => n.Shape == b).IsShapeNodeSelected);
+
+            Tree.SelectedNode = Tree.Nodes.Cast<ShapeNode>().Single(n => n.Shape == b);
+            Assert.Equal(new HShapeAbstract[] { b }, Grid.SelectedObjects);
+            Assert.False(a.Selected);
+        }
+
+        [Fact]
+        public void RotateAndScaleTransformTheSelection()
+        {
+            Ui.NewForm();
+            var a = PointAt(100, 100);
+            var b = PointAt(300, 100);
+            Ui.Click("tsbSelect");
+            Ui.Drag(50, 50, 350, 150);
+
+            Ui.Click("tsbRotate");
+            Ui.Drag(300, 100, 200, 200);
+            Assert.Equal(200, a.X, 1);
+            Assert.Equal(0, a.Y, 1);
+            Assert.Equal(200, b.Y, 1);
+
+            Ui.Click("tsbScale");
+            Ui.Mouse("OnMouseDown", 210, 150);
+            Ui.Mouse("OnMouseMove", 220, 200);
+            Ui.Mouse("OnMouseUp", 220, 200);
+            Assert.Equal(-100, a.Y, 1);
+            Assert.Equal(300, b.Y, 1);
+        }
+
+        [Fact]
+        public void HandToolPansAndZoomsTheWholeDrawing()
+        {
+            Ui.NewForm();
+            var a = PointAt(100, 100);
+            Ui.Click("tsbLine");
+            Ui.Drag(100, 200, 200, 200);
+            var line = ListWrapper.mShapes.OfType<HLine>().Single();
+
+            Ui.Click("tsbHand");
+            Ui.Drag(10, 10, 30, 50);
+            Assert.Equal(new PointF(120, 140), a.Location);
+            Assert.Equal(240, line.P0.Y, 2);
+
+            Ui.Mouse("OnMouseWheel", 20, 40, 120);
+            Assert.Equal(20 + 100 * 1.1f, a.X, 1);
+            Assert.Equal(40 + 100 * 1.1f, a.Y, 1);
+        }
+
+        [Fact]
+        public void DeleteRemovesTheSelectionWithItsDependantsAndTheirNodes()
+        {
+            Ui.NewForm();
+            var a = PointAt(100, 100);
+            var b = PointAt(200, 100);
+            var c = PointAt(100, 300);
+            LineThrough(100, 100, 200, 100);
+
+            Ui.Click("tsbSelect");
+            Ui.ClickAt(100, 100);
+            Ui.Click("tsbDelete");
+
+            Assert.Equal(new HShapeAbstract[] { b, c }, ListWrapper.mShapes);
+            Assert.Equal(new HShapeAbstract[] { b, c }, Tree.Nodes.Cast<ShapeNode>().Select(n => n.Shape));
+            Assert.Empty(Grid.SelectedObjects);
+        }
+
+        [Fact]
+        public void PropertyGridEditsReachTheShapeItsNodeAndTheCanvas()
+        {
+            Ui.NewForm();
+            var a = PointAt(100, 100);
+            Ui.Click("tsbSelect");
+            Ui.ClickAt(100, 100);
+
+            AllControls(Grid).OfType<TextBox>().Single(t => t.Text == "").Text = "K";
+            Assert.Equal("K", a.Label);
+            Assert.StartsWith("точка K", Tree.Nodes[0].Text);
+
+            Assert.NotEqual(Color.White.ToArgb(), Ui.Pixel(100, 100).ToArgb());
+            AllControls(Grid).OfType<ComboBox>().Single(c => c.GetType().Name == "ResizableComboBox").SelectedIndex = 1;
+            Assert.Equal(ShapeVisibility.Invisible, a.Visibility);
+            Ui.ClickAt(400, 400);
+            Assert.Equal(Color.White.ToArgb(), Ui.Pixel(100, 100).ToArgb());
+        }
+
+        [Fact]
+        public void VerbsNameCentreAndAttachOrDetachMarkers()
+        {
+            var form = Ui.NewForm();
+            var a = PointAt(100, 100);
+            var b = PointAt(200, 100);
+            var line = LineThrough(100, 100, 200, 100);
+            var c = PointAt(150, 300);
+
+            Ui.Click("tsbSelect");
+            Ui.Drag(50, 50, 250, 350);
+            Verb("Name all");
+            Assert.Equal(new[] { "A", "B", "a", "C" }, new[] { a.Label, b.Label, line.Label, c.Label });
+
+            Ui.ClickAt(150, 300);
+            Verb("Center shape on screen");
+            Assert.Equal(Ui.Canvas.Center, c.Location);
+            Assert.Equal(c.X - 50, a.X, 1);
+
+
+            Ui.Answer<SelectCurvesForm>(d => { ((CheckedListBox)d.Controls["lstCurves"]).SetItemChecked(0, true); d.DialogResult = DialogResult.OK; });
+            Verb("Attach marker to line");
+            Assert.True(line.ContainsMarker(c));
+
+            Ui.Answer<SelectCurvesForm>(d => { ((CheckedListBox)d.Controls["lstCurves"]).SetItemChecked(0, true); d.DialogResult = DialogResult.OK; });
+            Verb("Откачи маркера от линия");
+            Assert.False(line.ContainsMarker(c));
+        }
+
+        [Fact]
+        public void NewCurvesTakeTheCurrentPenAndReDrawTheBackgroundColour()
+        {
+            var form = Ui.NewForm();
+            var style = Ui.Find<StyleSelector>("styleSelector");
+            style._PenColor_s = Color.Blue;
+            style._PenWidth_s = 3;
+            Ui.Find<DropDownColorPicker>("backColorPicker").SelectedColor = Color.Yellow;
+
+            Ui.Click("tsbCircle");
+            Ui.Drag(200, 200, 250, 200);
+
+            var circle = ListWrapper.mShapes.OfType<HCircle>().Single();
+            Assert.Equal(Color.Blue.ToArgb(), circle.Color.ToArgb());
+            Assert.Equal(Color.Yellow.ToArgb(), Ui.Pixel(10, 10).ToArgb());
+            Assert.Equal(Color.Blue.ToArgb(), Ui.Pixel(250, 200).ToArgb());
+            Ui.Find<DropDownColorPicker>("backColorPicker").SelectedColor = Color.White;
+            style._PenColor_s = Color.Black;
+            style._PenWidth_s = 1;
+        }
+    }
+}
