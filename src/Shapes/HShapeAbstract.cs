@@ -562,6 +562,10 @@ namespace Weltalor.Shapes
                             _serFields[fieldInfo.Name] = info.GetValue(fieldInfo.Name, arrayType);
                         }
                     }
+                    else if (fieldType.IsEnum)
+                    {
+                        fieldInfo.SetValue(this, Enum.Parse(fieldType, info.GetString(fieldInfo.Name)));
+                    }
                     else
                     {
                         // Non-generic fields are assigned directly, so the ancestors array and the
@@ -626,6 +630,12 @@ namespace Weltalor.Shapes
 
                             info.AddValue(fieldInfo.Name, ee, ee.GetType());
                         }
+                    }
+                    else if (fieldType.IsEnum)
+                    {
+                        // Mono's SoapFormatter reads an enum back as its first value here, so the
+                        // name is written instead.
+                        info.AddValue(fieldInfo.Name, fieldInfo.GetValue(this).ToString());
                     }
                     else
                     {
