@@ -547,54 +547,57 @@ namespace Weltalor.Solving
             /// </summary>
             private static bool IsVisibleSegment(Point indices1, Point indices2, HedronAbstract mHedra1, HedronAbstract mHedra2)
             {
+                // The scheme's wrapped copies give indices past the last side, so they are
+                // reduced modulo the side count.
+                Func<bool[], int, bool> At = (visibilities, i) => visibilities[i % visibilities.Length];
                 if (indices1.Y % 3 == 0)
                 {
                     if (indices2.Y % 3 == 0)
                     {
                         if (indices2.Y == indices1.Y)
-                            return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.PostsVisibilities[indices1.Y / 3];
+                            return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.PostsVisibilities, indices1.Y / 3);
                         else if (indices2.X == indices1.X)
-                            return mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)] && mHedra1.PostsVisibilities[indices2.X];
+                            return At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3)) && At(mHedra1.PostsVisibilities, indices2.X);
                         else
-                            return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                            return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                     else if (indices2.Y % 3 == 1)
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                     else
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                 }
                 else if (indices1.Y / 3 == 1)
                 {
                     if (indices2.Y % 3 == 0)
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                     else if (indices2.Y % 3 == 1)
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                     else
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                 }
                 else
                 {
                     if (indices2.Y % 3 == 0)
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y / 3, (indices2.Y) / 3)];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y / 3, (indices2.Y) / 3));
                     }
                     else if (indices2.Y % 3 == 1)
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y, (indices2.Y)) / 3];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y, (indices2.Y)) / 3);
                     }
                     else
                     {
-                        return mHedra1.BaseVisibilities[Math.Min(indices1.X, indices2.X)] && mHedra2.BaseVisibilities[Math.Min(indices1.Y, (indices2.Y)) / 3];
+                        return At(mHedra1.BaseVisibilities, Math.Min(indices1.X, indices2.X)) && At(mHedra2.BaseVisibilities, Math.Min(indices1.Y, (indices2.Y)) / 3);
                     }
                 }
             }

@@ -67,12 +67,11 @@ namespace Weltalor.Solving
 							perp = history[i].P.GetAncestorLine(0);
 
 						// The primed projection is the intersection of the circle and the vertical
-						// line. In this branch the boolean passed is always true, unlike the
-						// general case below, which passes z > 0.
+						// line, on the side that the sign of z gives.
 						pointToAdd = new HFinitePoint(
 										parallel3 = new HCircle(pt2, cSystem.Center, cSystem.PtZ[z], pen, String.Empty),
 										perp,
-										name + '′', color, true, mINFO.PointSize);
+										name + '′', color, z > 0, mINFO.PointSize);
 
 						parallel3.Visibility = ShapeVisibility.Invisible;
 						allShapes.Add(parallel3);
@@ -163,7 +162,7 @@ namespace Weltalor.Solving
 					{
                         perp = HLine.CreateParallel(cSystem.ZAxis, pt2, String.Empty, pen);
 						parallel3 = new HCircle(pt2, cSystem.Center, cSystem.PtZ[z], pen, String.Empty);
-						pointToAdd = new HFinitePoint(parallel3, perp, name + '′', color, true, mINFO.PointSize);
+						pointToAdd = new HFinitePoint(parallel3, perp, name + '′', color, z > 0, mINFO.PointSize);
 						perp.Visibility = ShapeVisibility.Invisible;
 						parallel3.Visibility = ShapeVisibility.Invisible;
 						allShapes.Add(perp);

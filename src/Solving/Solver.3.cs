@@ -51,8 +51,8 @@ namespace Weltalor.Solving
                 frm = Replayer.CreateFrame_NoNode(allShapes[allShapes.Count - 1], allShapes);
                 frm.Comments = "Построяваме правата " + tPi_Mu.Label + " ≡ " +
                     pyrPi.Apex.Name + "′" + pyrMu.Apex.Name + "′" +
-                    ", но виждаме, че тя не пресича координатните равнини μ и ν. " +
-                    "Това означава, че двете стъпки на " + tPi_Mu.Label + " върху μ и ν " +
+                    ", но виждаме, че тя не пресича координатните равнини μ и π. " +
+                    "Това означава, че двете стъпки на " + tPi_Mu.Label + " върху μ и π " +
                     "са безкрайната точка на " + tPi_Mu.Label + ". " +
                     "В този случай пирамидите не се пресичат.";
                 

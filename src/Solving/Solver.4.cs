@@ -603,7 +603,7 @@ namespace Weltalor.Solving
             // For a prism, the line through the pyramid apex parallel to the prism edges plays the
             // role of the apex-joining line. t′ is therefore built parallel to the first post line
             // and through the apex.
-            var mainLine = HLine.CreateParallel(prism.PostLines[0], pyr.Apex.P, "t'", mINFO.SystemInfo.Pen);
+            var mainLine = HLine.CreateParallel(prism.PostLines[0], pyr.Apex.P, "t′", mINFO.SystemInfo.Pen);
             
 
             // The first images of the two corresponding base points give the direction of the
@@ -617,7 +617,7 @@ namespace Weltalor.Solving
 
             // M′t = t′ ∩ t1 is the trace on μ of the line through the apex parallel to the edges.
             // Both passes use it as their single main point.
-            HFinitePoint mainPoint = new HFinitePoint(mainLine, mainLine1_prime, "M't", mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
+            HFinitePoint mainPoint = new HFinitePoint(mainLine, mainLine1_prime, "M′t", mINFO.SystemInfo.Pen.Color, mINFO.PointSize);
 
             allShapes.Add(mainPoint);
 

@@ -422,17 +422,15 @@ namespace Weltalor.Solving {
                 new Strings.PyramidPrismComments(pyr, prism, mainLine, footprint_Mu, footprint_Pi));
             int order = 1;
 
-            // This mirrors the μ–ν solver but passes YAxis first, because here the second plane is
-            // π. Do not copy the axis order from the other method.
             ProcessOneWayHedraIntersection(pyr, prism, footprint_Mu, footprint_Pi, mINFO.Pen_Aux1, punctures,
                 allShapes, toMakeVisible,
-                cSystem.YAxis, cSystem.PtX, cSystem.Center, cSystem.XAxis, cSystem.ZAxis, ref order, ref k);
+                cSystem.YAxis, cSystem.PtY, cSystem.Center, cSystem.XAxis, cSystem.ZAxis, ref order, ref k);
             mSOLVING_DATA.Reverse = true;
             // Reverse must be set before this call, because this pass reuses the same punctures
             // table and comment builder with prism and pyramid swapped.
             ProcessOneWayHedraIntersection(prism, pyr, footprint_Pi, footprint_Mu, mINFO.Pen_Aux2, punctures,
                 allShapes, toMakeVisible,
-                cSystem.YAxis, cSystem.PtX, cSystem.Center, cSystem.ZAxis, cSystem.XAxis, ref order, ref k);
+                cSystem.YAxis, cSystem.PtY, cSystem.Center, cSystem.ZAxis, cSystem.XAxis, ref order, ref k);
 
             // Final things
             MakeInvisible_ToMakeVisible(mainLine, toMakeVisible);

@@ -61,7 +61,7 @@ namespace Weltalor.Solving
                 frame = Replayer.CreateFrame_NoNode(allShapes[allShapes.Count - 1], allShapes);
                 frame.Comments =
                     "Построяваме правата " + mainLine.Label + " през т. " + pyr.Apex.Name_Prime + ", така че " + mainLine.Label + " ∥ " + prism.PostEdgeNames_Primes[0] +
-                    " и намираме стъпките ѝ върху координатните равнини μ и ν. " +
+                    " и намираме стъпките ѝ върху координатните равнини μ и π. " +
                     "Означили сме тези стъпки с " + Pt1.Label + " и " + Pt3.Label + " върху μ и π респективно" +
                     ". Те се намират като се пресекат правата " + mainLine.Label + " с първата и третата ѝ диря - " + tLine2.Label + tLine1.Label + ", съответно за получаване на " + Pt1.Label + " и " + Pt3.Label + ". " +
                     "Правата " + tLine2.Label + " я построяваме през първия вторичен образ на т. " + pyr.Apex.Name_Prime + " - " + pyr.Apex.P1.Label + ", така че " +
@@ -209,6 +209,7 @@ namespace Weltalor.Solving
                 Pt3, Pt1, mINFO.Pen_Aux1, table, allShapes, toMakeVisible,
                 cSystem.YAxis, cSystem.PtY, cSystem.Center,
                 cSystem.ZAxis, cSystem.XAxis, ref intersCounter, ref intersBase_Counter);
+            mSOLVING_DATA.Reverse = true;
             // The axis arguments are swapped relative to the first pass (XAxis and ZAxis trade
             // places), matching the swapped trace roles of Pt1 and Pt3.
             ProcessOneWayHedraIntersection(prism, pyr,
@@ -244,7 +245,7 @@ namespace Weltalor.Solving
         {
             Weltalor.Replaying.Frame frame;
             Point3D delta = Point3D.Difference(prism.BasePoints[0].Coords, prism.BasePoints2[0].Coords);
-            HLine mainLine = HLine.CreateParallel(prism.PostLines[0], pyr.Apex.P, "t'", mINFO.SystemInfo.Pen);
+            HLine mainLine = HLine.CreateParallel(prism.PostLines[0], pyr.Apex.P, "t′", mINFO.SystemInfo.Pen);
             allShapes.Add(mainLine);
             HPoint Pt1 = null, Pt2 = null;
             // In the ν-μ case the tests are ordered Y first, then X, the mirror of the π-μ case. A

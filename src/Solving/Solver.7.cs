@@ -66,7 +66,7 @@ namespace Weltalor.Solving
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
                     initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, Chars.Alpha.ToString(), prismMu, prismNu,
-                        M2_, m, n, cSystem.YAxis, point_Xa);
+                        M2_, m, n, cSystem.XAxis, point_Xa);
                 }
                 else
                 {
@@ -75,10 +75,11 @@ namespace Weltalor.Solving
                     var line_n_ag = HLine.CreateParallel(prismNu.PostLines[0], prismMu.BasePoints2[0].P, "g" + '′', mINFO.SystemInfo.Pen);
                     allShapes.Add(line_n_ag);
 
-                    // Both second projections are needed to build the helper line on the next
-                    // lines.
+                    // The second projections are needed to build the helper line and g2 on the
+                    // next lines.
                     Solving_SetPoint2ndProjection(Mag, cSystem, history, allShapes);
                     Solving_SetPoint2ndProjection(Nag, cSystem, history, allShapes);
+                    Solving_SetPoint2ndProjection(Ng, cSystem, history, allShapes);
 
                     var line = new HLine(Mag.P2, Nag.P2, string.Empty, mINFO.SystemInfo.Pen);
                     var line_g2 = HLine.CreateParallel(line, Ng.P2, "g2", mINFO.SystemInfo.Pen);
@@ -114,7 +115,7 @@ namespace Weltalor.Solving
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
                     initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(null, null, Chars.Alpha.ToString(), prismMu, prismNu,
-                        N2ag, m, n, cSystem.YAxis, point_Xa);
+                        N2ag, m, n, cSystem.XAxis, point_Xa);
                 }
                 else
                 {
@@ -133,7 +134,7 @@ namespace Weltalor.Solving
 
                     Frame initialComments = Replayer.CreateFrame_NoNode(allShapes.Last(), allShapes);
                     initialComments.Comments = Solver.Strings.TwoPrisms.SigmaPlaneFoundOneParallel(line_m, line_g1,
-                        Chars.Alpha.ToString(), prismMu, prismNu, point_M_ag_TransformTo_X, m, n, cSystem.YAxis,
+                        Chars.Alpha.ToString(), prismMu, prismNu, point_M_ag_TransformTo_X, m, n, cSystem.XAxis,
                         point_Xa);
 
                     // ths whole line is invisible, but we have to mention it since
@@ -242,7 +243,7 @@ namespace Weltalor.Solving
             // prisms, traces, pens and the Y/Z axes.
             ProcessOneWayHedraIntersection(prismMu, prismNu, m, n, mINFO.Pen_Aux1, punctureTable,
                 allShapes, toMakeVisible, cSystem.XAxis, cSystem.PtX, cSystem.Center, cSystem.YAxis, cSystem.ZAxis, ref numerator, ref counter);
-
+            mSOLVING_DATA.Reverse = true;
             ProcessOneWayHedraIntersection(prismNu, prismMu, n, m, mINFO.Pen_Aux2, punctureTable,
                 allShapes, toMakeVisible, cSystem.XAxis, cSystem.PtX, cSystem.Center, cSystem.ZAxis, cSystem.YAxis, ref numerator, ref counter);
             // ----------------------------------------------------------------

@@ -337,7 +337,7 @@ namespace Weltalor.Solving
 			List<HShapeAbstract> allShapes, List<HShapeAbstract> toMakeInvisible, List<HShapeAbstract> toMakeVisible, PunctureTable probodTable)
 		{
 			HFinitePoint Ir = intersectee_2[edgeIndex2].P;
-			Ir.Label += " ≡ " + intersectionLabels + '\'';
+			Ir.Label += " ≡ " + intersectionLabels + '′';
 			
 			HFinitePoint probod = new HFinitePoint(intersecter_1.PostLines[edgeIndex1], intersectee_2.PostLines[edgeIndex2], 
 			                                            intersectionLabels.ToString(), Pen1.Color, mINFO.PointSize);

@@ -125,7 +125,7 @@ namespace Weltalor.Solving
 					Plane plane = Plane.GetPlane(prism1.WhichPlane());
 					Plane plane2 = Plane.GetPlane(prism2.WhichPlane());
 
-					return String.Format("Нека σ е спомагателната равнина на околния ръб {0} на {1}. Тъй като {2}та диря на δ не пресича основата на {3}, то следва че σ не го пресича и следователно околният ръб {0} няма обща точка с {3}.",
+					return String.Format("Нека σ е спомагателната равнина на околния ръб {0} на {1}. Тъй като {2}та диря на σ не пресича основата на {3}, то следва че σ не го пресича и следователно околният ръб {0} няма обща точка с {3}.",
 						prism1.PostEdgeNames[i1], prism1.Name, plane2.NthF, prism2.Name);
 				}
 

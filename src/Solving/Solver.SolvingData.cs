@@ -159,11 +159,12 @@ namespace Weltalor.Solving
 
             private static CoordinateSystem.AxisWithPoints GetMiddle(CoordinateSystem cSystem, Solving_Plane plane1, Solving_Plane plane2)
             {
-                if (plane1 == Solving_Plane.Pi && plane2 == Solving_Plane.Nu)
+                // The planes differ: μ and ν meet in x, μ and π in y, ν and π in z.
+                if (plane1 != Solving_Plane.Pi && plane2 != Solving_Plane.Pi)
                 {
                     return cSystem.X;
                 }
-                else if (plane1 == Solving_Plane.Pi && plane2 == Solving_Plane.Pi)
+                else if (plane1 != Solving_Plane.Nu && plane2 != Solving_Plane.Nu)
                 {
                     return cSystem.Y;
                 }

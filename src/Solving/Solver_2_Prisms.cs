@@ -65,8 +65,9 @@ namespace Weltalor.Solving
             int tasksCount = 0;
             // The second pass swaps the prisms and the last two axes; tasksCount and FramesCount
             // carry on from the first pass.
-            ProcessOneWayHedraIntersection(prism1, prism2, lNormal, null, mINFO.Pen_Aux1, mPunctures, allShapes, toMakeVisible,   cSystem.XAxis, cSystem.PtX, cSystem.Center, cSystem.YAxis, cSystem.ZAxis, ref tasksCount, ref FramesCount);
-            ProcessOneWayHedraIntersection(prism2, prism1, lNormal, null, mINFO.Pen_Aux2, mPunctures, allShapes, toMakeVisible,   cSystem.XAxis, cSystem.PtX, cSystem.Center, cSystem.ZAxis, cSystem.YAxis, ref tasksCount, ref FramesCount);
+            ProcessOneWayHedraIntersection(prism1, prism2, lNormal, null, mINFO.Pen_Aux1, mPunctures, allShapes, toMakeVisible,   null, null, cSystem.Center, null, null, ref tasksCount, ref FramesCount);
+            mSOLVING_DATA.Reverse = true;
+            ProcessOneWayHedraIntersection(prism2, prism1, lNormal, null, mINFO.Pen_Aux2, mPunctures, allShapes, toMakeVisible,   null, null, cSystem.Center, null, null, ref tasksCount, ref FramesCount);
 
             // lNormal is needed by both passes, so it is hidden only after they finish.
             lNormal.Visibility = ShapeVisibility.Invisible;
