@@ -41,7 +41,7 @@ namespace Weltalor.Solving
             // but they're still the same in point they stay on
             if (ptMu.X == ptPi.X && ptMu.Z == ptPi.Z)
             {
-                // The apexes differ only in Y, so t′ meets neither μ nor ν and there are no trace
+                // The apexes differ only in Y, so t′ meets neither μ nor π and there are no trace
                 // points. pMu_t and pPi_t stay unassigned, and the return is required because the
                 // solving section below uses both.
                 tPi_Mu = new HLine(pyrMu.Apex.P, pyrPi.Apex.P, "t′", mINFO.SystemInfo.Pen);

@@ -23,6 +23,8 @@ namespace Weltalor.Tests
         /// </summary>
         private static string Task(string hedron1, string hedron2)
         {
+            if (hedron1 == null)
+                return Path.Combine(sDataFolder, "sample.xml");
             var info = SolvingInfoCollection.LoadFromXml(Path.Combine(sDataFolder, "sample.xml"));
             Fill(info.Hedron1, hedron1);
             Fill(info.Hedron2, hedron2);
@@ -43,7 +45,8 @@ namespace Weltalor.Tests
         private static Frame[] Solve(string path)
         {
             var form = Ui.NewForm();
-            form.AutoSolve(path);
+            using (Ui.Answer<Form>(failure => failure.Close()))
+                form.AutoSolve(path);
             return Replayer.Save().Frames;
         }
 
@@ -96,6 +99,70 @@ namespace Weltalor.Tests
             Assert.True(Application.OpenForms.OfType<View3D.View3DForm>().Single().Visible);
             Assert.True(Application.OpenForms.OfType<ImagesForm>().Single(f => f.Visible).Visible);
             Ui.Find<Button>("btnPlayStop").PerformClick();
+        }
+    
+
+        [Theory]
+        // μ/π, a base vertex on x′ (Solver.5 passed the x′ ticks for the y′ crossing)
+        [InlineData("Pyramid; S 2 6 8; A 6 0 0; B 4 2 0; C 1 6 0", "Prism; D0 4 1 4; D 0 4 5; E 0 8 6; F 0 6 9", "A′ S′ 0.58 0.8478|B′ S′ 0.6182 0.8444|C′ S′ 0.6744 0.8133")]
+        // two prisms on μ (a middle axis was passed with no second trace)
+        [InlineData("Prism; A0 5 8 2; A 3 1 0; B 5 5 0; C 6 3 0", "Prism; D0 1 4 9; D 6 8 0; E 8 2 0; F 3 9 0", "A′ A°′ 0.6534 0.8963|B′ B°′ 0.098 0.3484|C′ C°′ 0.147 0.2903|D′ D°′ 0.1333 0.1911")]
+        // μ/ν prisms, the ν prism's edges parallel to μ (Ng had no second projection yet)
+        [InlineData("Prism; A0 1 2 8; A 5 4 0; B 9 3 0; C 1 7 0", "Prism; D0 7 6 6; D 8 0 6; E 3 0 4; F 3 0 8", "A′ A°′ 0.5205 0.6154|B′ B°′ 0.6781 0.8617|E′ E°′ 0.5714 0.7273|F′ F°′ 0.2609 0.3636")]
+        // a vertex below μ (it was drawn above)
+        [InlineData("Pyramid; S 3 3 8; A 2 7 0; B 3 2 0; C 8 7 0", "Prism; D0 8 6 7; D 0 6 -2; E 0 1 2; F 0 5 2", "A′ S′ 0.411 0.6182|B′ S′ 0.5199 0.6719|C′ S′ 0.5947 0.8073|D′ D°′ 0.2765 0.4444")]
+        // the puncture scheme wraps past the last side (its visibilities were read past their end)
+        [InlineData("Pyramid; S 8 8 4; A 1 3 0; B 3 6 0; C 5 6 0", "Pyramid; T 2 2 4; D 5 7 0; E 6 8 0; F 7 4 0", "A′ S′ 0.4 0.4545|C′ S′ 0.0625 0.1667|D′ T′ 0.1429 0.4|E′ T′ 0.25 0.4545")]
+        public void MendedSlipsPutThePuncturesInTheirPlaces(string hedron1, string hedron2, string punctures)
+        {
+            Assert.Equal(10, Solve(Task(hedron1, hedron2)).Length);
+            AssertPunctures(punctures.Split('|'));
+        }
+
+        [Theory]
+        // pass two of π/μ names the prism's edge
+        [InlineData("Pyramid; S 8 4 9; A 0 8 3; B 0 1 9; C 0 2 1", "Prism; D0 4 5 8; D 1 4 0; E 4 1 0; F 8 6 0", "β(DD° x t)", "β(AS x t) има първа")]
+        // pass two of two μ/ν prisms names the second prism's edge
+        [InlineData("Prism; A0 1 2 8; A 5 4 0; B 9 3 0; C 1 7 0", "Prism; D0 7 6 6; D 8 0 6; E 3 0 4; F 3 0 8", "γ(γ∥α и EE°∈γ)", "γ(γ∥α и BB°∈γ)")]
+        // pass two of two prisms on μ names the second prism's edge
+        [InlineData("Prism; A0 1 7 9; A 3 3 0; B 9 4 0; C 1 4 0", "Prism; D0 2 8 6; D 9 9 0; E 4 7 0; F 9 6 0", "γ(γ∥α и DD°∈γ)", "γ(γ∥α и CC°∈γ)")]
+        // μ and π meet in y′
+        [InlineData(null, null, "m’β ∩ y′=Y′β", "m’β ∩ z′")]
+        // the trace of a μ/ν pair meets x′
+        [InlineData("Prism; A0 3 3 7; A 1 4 0; B 6 5 0; C 8 7 0", "Prism; D0 3 6 1; D 3 0 1; E 1 0 8; F 6 0 4", "nα ∩ x′ = Xα", "nα ∩ y′")]
+        // the planes of π/μ tasks, the auxiliary plane's one name, and primes
+        [InlineData("Pyramid; S 3 3 6; A 1 1 0; B 6 2 0; C 3 6 0", "Pyramid; T 3 8 6; D 0 1 1; E 0 7 1; F 0 4 6", "не пресича координатните равнини μ и π", "μ и ν")]
+        [InlineData("Pyramid; S 8 4 9; A 0 8 3; B 0 1 9; C 0 2 1", "Prism; D0 4 5 8; D 1 4 0; E 4 1 0; F 8 6 0", "стъпките ѝ върху координатните равнини μ и π", "μ и ν")]
+        [InlineData(null, null, "то следва че σ не го пресича", "δ")]
+        [InlineData("Prism; A0 1 2 8; A 5 4 0; B 9 3 0; C 1 7 0", "Prism; D0 7 6 6; D 8 0 6; E 3 0 4; F 3 0 8", "втората диря на σ не пресича", "δ")]
+        [InlineData("Pyramid; S 6 1 7; A 5 7 0; B 4 5 0; C 7 5 0", "Prism; D0 3 1 6; D 9 5 0; E 9 6 0; F 1 7 0", "M′t", "'")]
+        [InlineData("Pyramid; S 2 5 2; A 1 0 3; B 3 0 3; C 2 0 8", "Prism; D0 4 6 5; D 4 9 0; E 1 4 0; F 4 8 0", "t′", "'")]
+        public void FramesAndLabelsNameTheConstructionRight(string hedron1, string hedron2, string expected, string wrong)
+        {
+            var frames = Solve(Task(hedron1, hedron2));
+
+            var text = string.Join("\n", frames.Select(f => f.Comments).Concat(ListWrapper.mShapes.Select(s => s.Label)));
+            Assert.Contains(expected, text);
+            Assert.DoesNotContain(wrong, text);
+        }
+    
+
+        [Fact]
+        public void ATaskTheSolverCannotFinishLeavesTheDrawingAsItWas()
+        {
+            var form = Ui.NewForm();
+            Ui.Click("tsbPoint");
+            Ui.ClickAt(50, 50);
+            var point = ListWrapper.mShapes.Single();
+            var told = false;
+
+            using (Ui.Answer<Form>(message => { told = true; message.Close(); }))
+                form.AutoSolve(Task("Pyramid; S 2 2 8; A 5 7 0; B 5 1 0; C 8 4 0", "Prism; T 5 3 4; D 5 0 7; E 1 0 2; F 5 0 2"));
+
+            Assert.True(told);
+            Assert.Equal(new HShapeAbstract[] { point }, ListWrapper.mShapes);
+            Assert.Empty(Replayer.Save().Frames);
+            Assert.Single(Ui.Find<TreeView>("treeView1").Nodes);
         }
     }
 }

@@ -98,9 +98,10 @@ namespace Weltalor.Tests
         }
 
         /// <summary>
-        /// Answers the next modal dialog of type T once it is shown.
+        /// Answers the next modal dialog of type T once it is shown; disposing the result stops
+        /// waiting for it.
         /// </summary>
-        public static void Answer<T>(Action<T> answer) where T : Form
+        public static IDisposable Answer<T>(Action<T> answer) where T : Form
         {
             var timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
@@ -112,6 +113,7 @@ namespace Weltalor.Tests
                 answer(dialog);
             };
             timer.Start();
+            return timer;
         }
 
         public static Color Pixel(float x, float y)
