@@ -618,6 +618,8 @@ namespace Weltalor
                     line.ReplaceAncestor(finite, infinite);
                 foreach (var line in throughInfinite)
                     line.ReplaceAncestor(infinite, finite);
+                foreach (var line in throughFinite.Concat(throughInfinite))
+                    line.ReBuild();
             }
             RefreshNodes();
             ReDraw();
