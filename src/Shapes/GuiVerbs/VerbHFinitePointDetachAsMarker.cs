@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Weltalor.CustomControls.PropertyGridX;
 
 namespace Weltalor.Shapes.GuiVerbs
 {
@@ -7,18 +6,8 @@ namespace Weltalor.Shapes.GuiVerbs
 	/// The counterpart of VerbHFinitePointAttachAsMarker: offers the curves that hold the point as
 	/// a marker and drops it from the chosen ones.
 	/// </summary>
-	internal class VerbHFinitePointDetachAsMarker : AVerb
+	internal class VerbHFinitePointDetachAsMarker : VerbHFinitePointAttachAsMarker
 	{
-		public override bool IsEligibleForCommand(object[] obj)
-		{
-			foreach (var o in obj)
-			{
-				if (!(o is HFinitePoint))
-					return false;
-			}
-			return true;
-		}
-
 		public override void PerformCommand(object[] obj)
 		{
 			foreach (HFinitePoint item in obj)
