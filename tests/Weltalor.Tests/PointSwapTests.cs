@@ -42,8 +42,7 @@ namespace Weltalor.Tests
             Ui.Click("tsbMove");
             Ui.Drag(200, 200, 260, 180);
             Assert.Equal(new System.Drawing.PointF(260, 180), finite.Location);
-            float dx = throughInfinite.P1.X - throughInfinite.P0.X, dy = throughInfinite.P1.Y - throughInfinite.P0.Y;
-            Assert.Equal(0, (dx * (180 - throughInfinite.P0.Y) - dy * (260 - throughInfinite.P0.X)) / Math.Sqrt(dx * dx + dy * dy), 2);
+            Assert.Equal(0, Ui.DistanceToLine(finite.Location, throughInfinite), 2);
         }
     }
 }

@@ -31,11 +31,6 @@ namespace Weltalor.Tests
             return Last<HLine>();
         }
 
-        private static double DistanceToLine(PointF p, HLine line)
-        {
-            float dx = line.P1.X - line.P0.X, dy = line.P1.Y - line.P0.Y;
-            return Math.Abs(dx * (p.Y - line.P0.Y) - dy * (p.X - line.P0.X)) / Math.Sqrt(dx * dx + dy * dy);
-        }
 
         [Fact]
         public void MouseDrawnShapesGetTheirNodesAndAPointOnALineStaysOnItWhenDragged()
@@ -55,7 +50,7 @@ namespace Weltalor.Tests
 
             Assert.Equal(40, Last<HCircle>().Radius, 1);
             Assert.Same(line, onLine.GetAncestor(0));
-            Assert.True(DistanceToLine(onLine.Location, line) < 0.01);
+            Assert.True(Ui.DistanceToLine(onLine.Location, line) < 0.01);
             Assert.True(onLine.X > 150);
             var tree = Ui.Find<System.Windows.Forms.TreeView>("treeView1");
             Assert.Equal(ListWrapper.mShapes, tree.Nodes.Cast<ShapeNode>().Select(n => n.Shape));
@@ -85,7 +80,7 @@ namespace Weltalor.Tests
             var perpendicular = Last<HLine>();
             Assert.NotSame(ab, perpendicular);
             Assert.Equal(0, (ab.P1.X - ab.P0.X) * (perpendicular.P1.X - perpendicular.P0.X) + (ab.P1.Y - ab.P0.Y) * (perpendicular.P1.Y - perpendicular.P0.Y), 2);
-            Assert.True(DistanceToLine(c.Location, perpendicular) < 0.01);
+            Assert.True(Ui.DistanceToLine(c.Location, perpendicular) < 0.01);
 
             Ui.Click("tsbCircleCenterPoint");
             Ui.ClickAt(100, 100);
@@ -147,7 +142,7 @@ namespace Weltalor.Tests
             var touch = Last<HFinitePoint>();
             Assert.Same(from, tangent.GetAncestor(0));
             Assert.Equal(50, Math.Sqrt((touch.X - 200) * (touch.X - 200) + (touch.Y - 200) * (touch.Y - 200)), 2);
-            Assert.Equal(50, DistanceToLine(new PointF(200, 200), tangent), 2);
+            Assert.Equal(50, Ui.DistanceToLine(new PointF(200, 200), tangent), 2);
         }
 
         [Fact]
@@ -169,7 +164,7 @@ namespace Weltalor.Tests
 
             Assert.Equal(new PointF(300, 300), b.Location);
             Assert.Equal(new PointF(200, 200), middle.Location);
-            Assert.True(DistanceToLine(b.Location, line) < 0.01);
+            Assert.True(Ui.DistanceToLine(b.Location, line) < 0.01);
         }
     }
 }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Weltalor.Shapes;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -114,6 +115,12 @@ namespace Weltalor.Tests
             };
             timer.Start();
             return timer;
+        }
+
+        public static double DistanceToLine(PointF p, HLine line)
+        {
+            float dx = line.P1.X - line.P0.X, dy = line.P1.Y - line.P0.Y;
+            return Math.Abs(dx * (p.Y - line.P0.Y) - dy * (p.X - line.P0.X)) / Math.Sqrt(dx * dx + dy * dy);
         }
 
         public static Color Pixel(float x, float y)
