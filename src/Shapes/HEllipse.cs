@@ -300,8 +300,8 @@ namespace Weltalor.Shapes
         }
 
         /// <summary>
-        /// Uses the angle-sum formulas with the given sin and cos; the radii and centre are left
-        /// unchanged.
+        /// Uses the angle-sum formulas with the given sin and cos; the radii are left unchanged and
+        /// the centre follows O.
         /// </summary>
         override public void HardRotate(float angle, float sin, float cos, PointF center)
         {
@@ -309,6 +309,7 @@ namespace Weltalor.Shapes
             float cos_prev = this.CosA;
             this.CosA = cos * cos_prev - sin * sin_prev;
             this.SinA = sin * cos_prev + cos * sin_prev;
+            this.mCenter = O.Location;
         }
 
         override public void Scale(float kx, float ky, PointF center)
@@ -339,6 +340,7 @@ namespace Weltalor.Shapes
             // the stored values.
             this.CalculateCoefficients();
             this.CalculateAngleAndRadii();
+            this.mCenter = O.Location;
         }
 
         #endregion Mupdate

@@ -102,13 +102,20 @@ namespace Weltalor.Tests
         }
 
         [Fact]
-        public void HandToolPansAndZoomsTheWholeDrawing()
+        public void HandToolPansZoomsAndRotatesTheWholeDrawing()
         {
-            Ui.NewForm();
+            var form = Ui.NewForm();
             var a = PointAt(100, 100);
             Ui.Click("tsbLine");
             Ui.Drag(100, 200, 200, 200);
             var line = ListWrapper.mShapes.OfType<HLine>().Single();
+            var o = PointAt(300, 300);
+            var e = PointAt(380, 300);
+            PointAt(300, 340);
+            Ui.Click("tsbEllipse3P");
+            Ui.ClickAt(300, 300);
+            Ui.ClickAt(380, 300);
+            Ui.ClickAt(300, 340);
 
             Ui.Click("tsbHand");
             Ui.Drag(10, 10, 30, 50);
@@ -118,6 +125,15 @@ namespace Weltalor.Tests
             Ui.Mouse("OnMouseWheel", 20, 40, 120);
             Assert.Equal(20 + 100 * 1.1f, a.X, 1);
             Assert.Equal(40 + 100 * 1.1f, a.Y, 1);
+
+            // Ctrl+wheel's call: Mono's modifier keys cannot be set from a test.
+            ListWrapper.RotateAll((float)Math.PI / 6, new PointF(100, 500));
+            ListWrapper.SelectedShapes_Clear();
+            form.ReDraw();
+            // The ellipse is still drawn through the point opposite to its marker e.
+            float x = 2 * o.X - e.X, y = 2 * o.Y - e.Y;
+            Assert.Contains(Enumerable.Range(-1, 3).SelectMany(dx => Enumerable.Range(-1, 3).Select(dy => Ui.Pixel(x + dx, y + dy).ToArgb())),
+                argb => argb != Color.White.ToArgb());
         }
 
         [Fact]
