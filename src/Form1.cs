@@ -514,8 +514,16 @@ namespace Weltalor
         public void OpenWorkspace(string path)
         {
             WorkSpaceInfo info;
-            using (var stream = File.OpenRead(path))
-                info = (WorkSpaceInfo)new SoapFormatter().Deserialize(stream);
+            try
+            {
+                using (var stream = File.OpenRead(path))
+                    info = (WorkSpaceInfo)new SoapFormatter().Deserialize(stream);
+            }
+            catch (Exception)
+            {
+                MessageBox.Show(this, "Файлът не е работно пространство.", Text);
+                return;
+            }
             NewWorkspace();
             foreach (var shape in info.Form1Info.Shapes)
             {
@@ -555,12 +563,25 @@ namespace Weltalor
         #region Commands
 
         /// <summary>
-        /// Solves the task of the file on the canvas; a task the solver cannot finish leaves the
-        /// drawing as it was.
+        /// Solves the task of the file on the canvas; a file that is no task, or a task the solver
+        /// cannot finish, leaves the drawing as it was.
         /// </summary>
         public void AutoSolve(string path)
         {
-            var info = SolvingInfoCollection.LoadFromXml(path);
+            SolvingInfoCollection info;
+            try
+            {
+                info = SolvingInfoCollection.LoadFromXml(path);
+            }
+            catch (InvalidOperationException)
+            {
+                info = null;
+            }
+            if (info == null)
+            {
+                MessageBox.Show(this, "Файлът не е задача.", Text);
+                return;
+            }
             info.SystemInfo.Pen = info.SystemInfo.PenSpecs.CreatePen();
             info.SystemInfo.BackColor = mBackColor;
             info.IntersectionPen = info.PenSpecs_Intersection.CreatePen();

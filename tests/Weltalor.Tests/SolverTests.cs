@@ -148,21 +148,26 @@ namespace Weltalor.Tests
     
 
         [Fact]
-        public void ATaskTheSolverCannotFinishLeavesTheDrawingAsItWas()
+        public void AFileThatIsNoTaskOrATaskTheSolverCannotFinishLeavesTheDrawingAsItWas()
         {
             var form = Ui.NewForm();
             Ui.Click("tsbPoint");
             Ui.ClickAt(50, 50);
             var point = ListWrapper.mShapes.Single();
-            var told = false;
+            var noTask = Path.GetTempFileName();
+            File.WriteAllText(noTask, "<Settings />");
 
-            using (Ui.Answer<Form>(message => { told = true; message.Close(); }))
-                form.AutoSolve(Task("Pyramid; S 2 2 8; A 5 7 0; B 5 1 0; C 8 4 0", "Prism; T 5 3 4; D 5 0 7; E 1 0 2; F 5 0 2"));
+            foreach (var path in new[] { noTask, Task("Pyramid; S 2 2 8; A 5 7 0; B 5 1 0; C 8 4 0", "Prism; T 5 3 4; D 5 0 7; E 1 0 2; F 5 0 2") })
+            {
+                var told = false;
+                using (Ui.Answer<Form>(message => { told = true; message.Close(); }))
+                    form.AutoSolve(path);
 
-            Assert.True(told);
-            Assert.Equal(new HShapeAbstract[] { point }, ListWrapper.mShapes);
-            Assert.Empty(Replayer.Save().Frames);
-            Assert.Single(Ui.Find<TreeView>("treeView1").Nodes);
+                Assert.True(told);
+                Assert.Equal(new HShapeAbstract[] { point }, ListWrapper.mShapes);
+                Assert.Empty(Replayer.Save().Frames);
+                Assert.Single(Ui.Find<TreeView>("treeView1").Nodes);
+            }
         }
     }
 }

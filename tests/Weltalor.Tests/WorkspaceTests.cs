@@ -32,6 +32,12 @@ namespace Weltalor.Tests
             tree.SelectedNode = tree.Nodes[2];
             Ui.Raise(Ui.Find<CheckBox>("chkMakeStep"), "OnClick", System.EventArgs.Empty);
             var path = Path.GetTempFileName();
+            File.WriteAllText(path, "не е работно пространство");
+            var told = false;
+            using (Ui.Answer<Form>(message => { told = true; message.Close(); }))
+                form.OpenWorkspace(path);
+            Assert.True(told);
+            Assert.Equal(4, tree.Nodes.Count);
 
             form.SaveWorkspace(path);
             style._PenColor_s = Color.Black;
