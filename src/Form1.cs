@@ -493,9 +493,9 @@ namespace Weltalor
         public void NewWorkspace()
         {
             Replayer.RemoveAllFrames();
+            treeView1.Nodes.Clear();
             ListWrapper.SelectedShapes_Clear();
             ListWrapper.RemoveAll();
-            treeView1.Nodes.Clear();
             btnPlayStop.Enabled = false;
             SyncSelection();
         }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Weltalor.CustomControls;
+using Weltalor.CustomControls.PropertyGridX;
 using Weltalor.Shapes;
 using Weltalor.ShapesTreeView;
 using Xunit;
@@ -43,6 +44,8 @@ namespace Weltalor.Tests
             style._PenColor_s = Color.Black;
             form.NewWorkspace();
             Assert.Empty(ListWrapper.mShapes);
+            Assert.Empty(ListWrapper.SelectedShapes_Get());
+            Assert.Empty(Ui.Find<PropertyGridX>("propertyGridX").SelectedObjects);
             form.OpenWorkspace(path);
             File.Delete(path);
 
