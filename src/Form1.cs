@@ -382,6 +382,7 @@ namespace Weltalor
                     continue;
                 }
                 candidates[i].Color = mCurrentPen.Color;
+                candidates[i].LabelColor = mCurrentPen.Color;
                 AddShape(candidates[i]);
                 if (tangentFrom != null)
                     AddShape(new HLine(tangentFrom, candidates[i], "", mCurrentPen));

@@ -116,7 +116,11 @@ namespace Weltalor.Tests
             var both = ListWrapper.mShapes.Skip(count).Cast<HFinitePoint>().ToList();
             Assert.Equal(2, both.Count);
             foreach (var p in both)
+            {
                 Assert.Equal(50, Math.Sqrt((p.X - 200) * (p.X - 200) + (p.Y - 200) * (p.Y - 200)), 2);
+                // The chosen ones, point and label, take the current pen's colour.
+                Assert.Equal(new[] { Color.Black.ToArgb(), Color.Black.ToArgb() }, new[] { p.Color.ToArgb(), p.LabelColor.ToArgb() });
+            }
             Assert.NotEqual(both[0].Location, both[1].Location);
 
             Ui.Answer<SelectOneOfTwoForm>(d => d.Close());
