@@ -44,6 +44,8 @@ namespace Weltalor
             ShapeNode.BoldTextFont = new Font(treeView1.Font, FontStyle.Bold);
             Replayer.InitReplaying(this, treeView1, chkMakeStep, btnPlayStop, btnBack, btnNext, toolStrip1, tsbHand, btnEditFrames,
                 new Control[] { chkMakeStep, btnEditFrames, propertyGridX, menuStrip1 });
+            // After Replayer's own handler, which checks the hand tool's button while replaying.
+            btnPlayStop.Click += btnPlayStop_Click;
             VerbAutoNameShape.NameShapesCallback = NameShapes;
             VerbCenterShapeOnScreen.CenterShapeMethod = CenterShapes;
             styleSelector._SelectedPen_s = mCurrentPen;
@@ -477,6 +479,12 @@ namespace Weltalor
         #endregion
 
         #region Replay
+
+        private void btnPlayStop_Click(object sender, EventArgs e)
+        {
+            if (!Replayer.mReplaying)
+                SelectTool(mTool);
+        }
 
         private void chkMakeStep_Click(object sender, EventArgs e)
         {

@@ -70,6 +70,10 @@ namespace Weltalor.Tests
             Button("btnPlayStop").PerformClick();
             Assert.True(Drawn(200, 100) && Drawn(250, 100));
             Assert.True(Ui.Item("tsbPoint").Enabled);
+            // One tool is shown pressed again, the one that the mouse uses.
+            Assert.Equal(new[] { "tsbPoint" }, Ui.Find<ToolStrip>("toolStrip1").Items.OfType<ToolStripButton>().Where(b => b.Checked).Select(b => b.Name));
+            Ui.ClickAt(300, 200);
+            Assert.Equal(5, Tree.Nodes.Count);
 
             MakeStep(3);
             Assert.False(((ShapeNode)Tree.Nodes[3]).IsStep);
