@@ -198,7 +198,7 @@ namespace Weltalor.Tests
             Assert.True(line.ContainsMarker(c));
 
             Ui.Answer<SelectCurvesForm>(d => { ((CheckedListBox)d.Controls["lstCurves"]).SetItemChecked(0, true); d.DialogResult = DialogResult.OK; });
-            Verb("Откачи маркера от линия");
+            Verb("Detach marker from line");
             Assert.False(line.ContainsMarker(c));
         }
 

@@ -32,7 +32,7 @@ namespace Weltalor.Shapes.GuiVerbs
 
 		protected override string DefaultLocalizedText
 		{
-			get { return "Откачи маркера от линия"; }
+			get { return "Detach marker from line"; }
 		}
 	}
 }
