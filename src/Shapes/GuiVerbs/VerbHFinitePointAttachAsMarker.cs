@@ -33,7 +33,7 @@ namespace Weltalor.Shapes.GuiVerbs
 
 					// Curves that already hold this point as a marker are not offered again, so a
 					// point is never attached twice to the same curve.
-					if (h == null || h.ContainsMarker(item)) continue;
+					if (h == null || !IsOffered(h, item)) continue;
 					curves.Add(h);
 				}
 
@@ -44,9 +44,19 @@ namespace Weltalor.Shapes.GuiVerbs
 
 				foreach (ACurve sc in answer)
 				{
-					sc.AddMarker(item);
+					Apply(sc, item);
 				}
 			}
+		}
+
+		protected virtual bool IsOffered(ACurve curve, HFinitePoint point)
+		{
+			return !curve.ContainsMarker(point);
+		}
+
+		protected virtual void Apply(ACurve curve, HFinitePoint point)
+		{
+			curve.AddMarker(point);
 		}
 
 		protected override string DefaultLocalizedText

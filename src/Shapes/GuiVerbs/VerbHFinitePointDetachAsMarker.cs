@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Weltalor.Shapes.GuiVerbs
 {
 	/// <summary>
@@ -8,26 +6,14 @@ namespace Weltalor.Shapes.GuiVerbs
 	/// </summary>
 	internal class VerbHFinitePointDetachAsMarker : VerbHFinitePointAttachAsMarker
 	{
-		public override void PerformCommand(object[] obj)
+		protected override bool IsOffered(ACurve curve, HFinitePoint point)
 		{
-			foreach (HFinitePoint item in obj)
-			{
-				var curves = new List<ACurve>(4);
-				for (int i = 0, n = ListWrapper.mShapes.Count; i < n; i++)
-				{
-					var h = ListWrapper.mShapes[i] as ACurve;
-					if (h != null && h.ContainsMarker(item))
-						curves.Add(h);
-				}
+			return curve.ContainsMarker(point);
+		}
 
-				ACurve[] answer = SelectCurvesForm.ShowDialog(curves.ToArray());
-				if (answer == null) continue;
-
-				foreach (ACurve sc in answer)
-				{
-					sc.DropMarker(item);
-				}
-			}
+		protected override void Apply(ACurve curve, HFinitePoint point)
+		{
+			curve.DropMarker(point);
 		}
 
 		protected override string DefaultLocalizedText
