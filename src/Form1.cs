@@ -425,8 +425,6 @@ namespace Weltalor
             foreach (ShapeNode node in treeView1.Nodes)
             {
                 node.UpdateText();
-                if (node.IsStep)
-                    node.UpdatePhasedNodeText(node.PhaseNumber);
                 node.RefreshAncestorsIfChanged();
             }
         }

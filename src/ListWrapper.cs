@@ -99,9 +99,8 @@ namespace Weltalor
                 if (!mTransformer.Transforming)
                     mTransformer = null;
             }
-            else
+            else if (Drawing)
             {
-                // Reaches this branch even when not drawing. An empty mShapes throws here.
                 mShapes[mShapes.Count - 1].MouseUp(e);
             }
         }
@@ -234,7 +233,7 @@ namespace Weltalor
 
         /// <summary>
         /// The first element is the primary selection. Setting it inserts at the front and
-        /// deselects the old primary, but does not remove it from the list.
+        /// deselects and removes the old primary.
         /// </summary>
         private static HShapeAbstract SelectedShape
         {
@@ -243,7 +242,10 @@ namespace Weltalor
             {
                 var l = SelectedShape;
                 if (SelectedShape != null)
+                {
                     mSelectedShapes[0].Selected = false;
+                    mSelectedShapes.RemoveAt(0);
+                }
                 mSelectedShapes.Insert(0, value);
                 if (SelectedShape != null)
                     SelectedShape.Selected = true;

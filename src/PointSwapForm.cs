@@ -426,7 +426,7 @@ namespace Weltalor
             // 
             // tbFinite
             // 
-            this.tbFinite.Enabled = false;
+            this.tbFinite.Enabled = true;
             this.tbFinite.Location = new System.Drawing.Point(185, 37);
             this.tbFinite.Name = "tbFinite";
             this.tbFinite.ReadOnly = true;
@@ -436,7 +436,7 @@ namespace Weltalor
             // 
             // tbInfinite
             // 
-            this.tbInfinite.Enabled = false;
+            this.tbInfinite.Enabled = true;
             this.tbInfinite.Location = new System.Drawing.Point(170, 137);
             this.tbInfinite.Name = "tbInfinite";
             this.tbInfinite.ReadOnly = true;

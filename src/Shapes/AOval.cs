@@ -46,18 +46,21 @@ namespace Weltalor.Shapes
                 this.UpdateExistingMarkers();
             else
             {
-                if (markerPoint.Exist)
+                // With no existing marker yet the curve is still one arc, so the new style goes
+                // at the end as for a marker that doesn't exist.
+                if (markerPoint.Exist && this.mMarkersExisting.Count > 0)
                 {
                     // The sector is found against the angles from before this marker was added, so
                     // UpdateExistingMarkers has to come after.
                     int sector = this.GetSector(markerPoint.Location);
-                    double phi = CalculateAngle(markerPoint.Location);
+                    // Measured from the orientation, as the marker angles are.
+                    double phi = ClockWiseOrientation ? OrientationAngle - CalculateAngle(markerPoint.Location) : CalculateAngle(markerPoint.Location) - OrientationAngle;
 
                     double lastAngle = this.mMarkerAngles[this.mMarkersExisting.Count - 1];
                     // Sector 0 wraps across the zero angle. The side of that angle the point lies
                     // on decides whether the new style goes at the end or right after the split
                     // arc.
-                    if (sector == 0 && Extensions.IsAngleBetween(phi, this.OrientationAngle, lastAngle))
+                    if (sector == 0 && Extensions.IsAngleBetween(phi, 0, lastAngle))
                     {
                         mStyles.Add(mStyles[0].Clone());
                     }
@@ -119,9 +122,10 @@ namespace Weltalor.Shapes
             if (mMarkersExisting.Count == 0) return 0;
 
             double initialSector = this.mMarkerAngles[0];
-            double angle = this.CalculateAngle(p);
+            // Measured from the orientation, as the marker angles are.
+            double angle = ClockWiseOrientation ? OrientationAngle - CalculateAngle(p) : CalculateAngle(p) - OrientationAngle;
             //The angle is shifted correspondingly, for the initial angle to become 0
-            angle = (angle - initialSector + 2 * (float)Math.PI) % (2 * (float)Math.PI);
+            angle = (angle - initialSector + 4 * (float)Math.PI) % (2 * (float)Math.PI);
 
             for (int i = 1; i < this.mMarkersExisting.Count; i++)
             {

@@ -266,7 +266,9 @@ namespace Weltalor.Shapes
 				return;
 			}
 
-			if (markerPoint.Exist)
+			// With no existing marker yet the circle is still one arc, so the new style goes at the
+			// end as for a marker that doesn't exist.
+			if (markerPoint.Exist && mMarkersExisting.Count > 0)
 			{
 				int sectorInd = GetSector(markerPoint.Location);
 
@@ -303,7 +305,10 @@ namespace Weltalor.Shapes
 			if (!markerPoint.Exist || mMarkersExisting.Count == 0 || mMarkersExisting.Count == 1)
 			{
 				if (mStyles.Count > 1)
+				{
+					mStyles[mStyles.Count - 1].Pen.Dispose();
 					mStyles.RemoveAt(mStyles.Count - 1);
+				}
 			}
 			else
 			{
@@ -744,9 +749,9 @@ namespace Weltalor.Shapes
 			switch (mCreationType)
 			{
 				case CreationType.Independent:
+					mCenter = mCenter.ScalePoint(kx, ky, center);
 					if (kx != ky)
 						kx = (kx + ky) * 0.5f;
-					mCenter = mCenter.ScalePoint(kx, ky, center);
 					mRadius *= kx;
 					break;
 				case CreationType.Center:

@@ -47,6 +47,9 @@ namespace Weltalor.Shapes
             this.B = (HFinitePoint)mAncestors[2];
 
             this.RebuildOnly();
+            // The marker angles were first taken before the axes and radii were back.
+            this.UpdateExistingMarkers();
+            this.SortExistingMarkers();
         }
 
         protected HEllipse(SerializationInfo info, StreamingContext context) :
@@ -371,14 +374,15 @@ namespace Weltalor.Shapes
 
             if (this.Exist)
             {
+                // As in ReBuild, the orientation angle needs the axes and radii first.
+                this.CalculateCoefficients();
+                this.CalculateAngleAndRadii();
+
                 this.mCenter = O.Location;
                 float r_ax = A.X - mCenter.X;
                 float r_ay = A.Y - mCenter.Y;
                 this.mClockWiseOrientation = 0 > MathSG.VectorProduct(new PointF(r_ax, r_ay), new PointF(B.X - mCenter.X, B.Y - mCenter.Y));
                 this.mOrientationAngle = (float)Math.Atan2((r_ay * CosA - r_ax * SinA) / RadB, (r_ay * SinA + r_ax * CosA) / RadA);
-
-                this.CalculateCoefficients();
-                this.CalculateAngleAndRadii();
             }
         }
 

@@ -667,9 +667,8 @@ namespace Weltalor.Shapes
         {
             mDrawing = false;
 
-            // After a drag, the position relative to the parent is captured again. For an
-            // intersection or tangency type, UpdateRelativePosition throws.
-            if (mAncestors[0] != null)
+            // After a drag along its one curve, the position relative to it is captured again.
+            if (AncestorsCount == 1)
                 UpdateRelativePosition();
         }
 
@@ -892,6 +891,9 @@ namespace Weltalor.Shapes
                         UpdateTangencyPoint_Circle(1);
                         break;
                 }
+                // A point on one curve and a ratio point exist whenever their ancestors do.
+                if (AncestorsCount == 1 || mCreationType == CreationType.ScalarPoint)
+                    Exist = true;
 
                 // LocationChanged is raised only when the position really moved. Listeners never
                 // see a zero Distance from here.

@@ -281,10 +281,10 @@ namespace Weltalor.Shapes
                 float l = (float)Math.Sqrt(x * x + y * y);
                 mDir.X = x / l;
                 mDir.Y = y / l;
-                // The label is not recomputed here, unlike HardScale.
                 foreach (HShapeAbstract s in mSuccessors) s.ReBuild();
             }
             mPos = mPos.ScalePoint(kx, ky, center);
+            DetermineLabelPos();
         }
         public override void HardScale(float kx, float ky, PointF center)
         {

@@ -479,12 +479,12 @@ namespace Weltalor.Shapes
             {
                 if ((DX < 0) == (axis1.DX < 0) == codirectional)
                 {
-                    for (int i = i0; i < mStyles.Count; i++)
+                    for (int i = i0 + 1; i < mStyles.Count; i++)
                         mStyles[i].Imitate(newStyle);
                 }
                 else
                 {
-                    for (int i = i0 - 1; i >= 0; i--)
+                    for (int i = i0; i >= 0; i--)
                         mStyles[i].Imitate(newStyle);
                 }
                 return;
@@ -1040,7 +1040,7 @@ namespace Weltalor.Shapes
             float c = mP1.X * b - mP1.Y * a;
 
             float uDist = -b * x + a * y + c;
-            return uDist * uDist <= 4 * (a * a + b * b);
+            return uDist * uDist <= acceptableDist * acceptableDist * (a * a + b * b);
         }
         private const float acceptableDist = 4;
         
@@ -1051,14 +1051,22 @@ namespace Weltalor.Shapes
         public override void MouseMove(MouseEventArgs e)
         {
             // With a direction ancestor the slope is fixed, so the mouse only slides the line
-            // sideways: mP2 moves along its own Y row to where a line of that slope through the
-            // cursor crosses it. A horizontal direction makes Direction.Y zero in the division.
+            // sideways: mP2 moves along its own Y row (its X column for a direction nearer the
+            // horizontal) to where a line of that slope through the cursor crosses it.
             if (mAncestors[0] is HInfinitePoint)
             {
                 var directive = (HInfinitePoint)mAncestors[0];
-                float k_pr = directive.Direction.X / directive.Direction.Y;
-                mP2.X = e.X + (mP2.Y - e.Y) * k_pr;
-                mP1.X = mP2.X + directive.Direction.X;
+                if (Math.Abs(directive.Direction.X) > Math.Abs(directive.Direction.Y))
+                {
+                    mP2.Y = e.Y + (mP2.X - e.X) * directive.Direction.Y / directive.Direction.X;
+                    mP1.Y = mP2.Y + directive.Direction.Y;
+                }
+                else
+                {
+                    float k_pr = directive.Direction.X / directive.Direction.Y;
+                    mP2.X = e.X + (mP2.Y - e.Y) * k_pr;
+                    mP1.X = mP2.X + directive.Direction.X;
+                }
             }
             else
             {
@@ -1439,7 +1447,7 @@ namespace Weltalor.Shapes
             if (points.Count < 2)
                 return false;
             int ip1 = GetSegment(points[0]), ip2 = GetSegment(points[1]);
-            for (int i = ip1; i <= ip2; i++)
+            for (int i = Math.Min(ip1, ip2); i <= Math.Max(ip1, ip2); i++)
             {
                 if (mStyles[i].Color.A != 0)
                     return true;

@@ -80,16 +80,16 @@ namespace Weltalor.ShapesTreeView
                     {
                         BackColor = SystemColors.Highlight;
                         ForeColor = SystemColors.Window;
-                        // While presenting, a step node shows yellow text when selected and red
-                        // text otherwise.
-                        if (sPresenting && mIsStep)
+                        // While presenting, the current frame's node shows yellow text when
+                        // selected and red text otherwise, as UpdateForeColor sets it.
+                        if (sPresenting && this == sCurrentFrameNode)
                             ForeColor = Color.Yellow;
                     }
                     else
                     {
                         BackColor = TreeView.BackColor;
                         ForeColor = TreeView.ForeColor;
-                        if (sPresenting && mIsStep)
+                        if (sPresenting && this == sCurrentFrameNode)
                             ForeColor = Color.Red;
                     }
 
@@ -163,9 +163,8 @@ namespace Weltalor.ShapesTreeView
         public override void UpdateText()
         {
             string newText = Shape.ToString();
-            // The phase text is appended here without a number.
             if (IsStep)
-                newText += sPhaseText;
+                newText += sPhaseText + (PhaseNumber + 1) + ' ';
             Text = newText;
             foreach (AncestorNode n in Nodes)
                 n.UpdateText();

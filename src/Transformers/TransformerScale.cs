@@ -40,9 +40,12 @@ namespace Weltalor.Transformers
 
         public override void MouseMove(MouseEventArgs e)
         {
+            // A new point level with the centre would give a zero factor on an axis with an old
+            // offset, so it is skipped.
             if ((PointF)e.Location != mCenter &&
                 e.Location != oldPoint &&
-                (PointF)oldPoint != this.mCenter)
+                (PointF)oldPoint != this.mCenter &&
+                (e.X != mCenter.X || oldPoint.X == mCenter.X) && (e.Y != mCenter.Y || oldPoint.Y == mCenter.Y))
             {
                 var k = new PointF(1F, 1F);
                 // The factor on each axis is the new offset from the centre divided by the old

@@ -76,6 +76,14 @@ namespace Weltalor.Tests
             Tree.SelectedNode = Tree.Nodes.Cast<ShapeNode>().Single(n => n.Shape == b);
             Assert.Equal(new HShapeAbstract[] { b }, Grid.SelectedObjects);
             Assert.False(a.Selected);
+
+            // A line drawn upwards is caught by a band across one of its points.
+            PointAt(500, 400);
+            PointAt(500, 200);
+            var upwards = LineThrough(500, 400, 500, 200);
+            Ui.Click("tsbSelect");
+            Ui.Drag(450, 150, 550, 300);
+            Assert.Contains(upwards, ListWrapper.SelectedShapes_Get());
         }
 
         [Fact]
@@ -99,6 +107,31 @@ namespace Weltalor.Tests
             Ui.Mouse("OnMouseUp", 220, 200);
             Assert.Equal(-100, a.Y, 1);
             Assert.Equal(300, b.Y, 1);
+
+            // A drag through the centre's column scales x by the drag's whole change; the label
+            // of an infinite point follows it.
+            Ui.NewForm();
+            var c = PointAt(100, 100);
+            Ui.Click("tsbInfPoint");
+            Ui.Drag(300, 300, 350, 300);
+            var infinite = ListWrapper.mShapes.OfType<HInfinitePoint>().Single();
+            var labelPos = typeof(HInfinitePoint).GetField("mLabelPos", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Func<PointF> labelOffset = () =>
+            {
+                PointF label = (PointF)labelPos.GetValue(infinite), at = infinite.GetTransformationCenter(PointF.Empty);
+                return new PointF(label.X - at.X, label.Y - at.Y);
+            };
+            var offset = labelOffset();
+            ListWrapper.SelectedShapes_Clear();
+            ListWrapper.SelectedShapes_Add(c);
+            ListWrapper.SelectedShapes_Add(infinite);
+            Ui.Click("tsbScale");
+            Ui.Mouse("OnMouseDown", 250, 250);
+            Ui.Mouse("OnMouseMove", 200, 260);
+            Ui.Mouse("OnMouseMove", 300, 250);
+            Ui.Mouse("OnMouseUp", 300, 250);
+            Assert.Equal(new PointF(0, 100), c.Location);
+            Assert.Equal(offset, labelOffset());
         }
 
         [Fact]

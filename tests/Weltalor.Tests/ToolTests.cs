@@ -31,6 +31,18 @@ namespace Weltalor.Tests
             return Last<HLine>();
         }
 
+        /// <summary>
+        /// The crossing (200, 200) of the lines through (100, 100), (300, 300) and (100, 300),
+        /// (300, 100).
+        /// </summary>
+        private static void CrossingOfTwoLines()
+        {
+            LineThrough(PointAt(100, 100), PointAt(300, 300));
+            LineThrough(PointAt(100, 300), PointAt(300, 100));
+            Ui.Click("tsbPoint2L");
+            Ui.ClickAt(150, 150);
+            Ui.ClickAt(150, 250);
+        }
 
         [Fact]
         public void MouseDrawnShapesGetTheirNodesAndAPointOnALineStaysOnItWhenDragged()
@@ -55,6 +67,48 @@ namespace Weltalor.Tests
             var tree = Ui.Find<System.Windows.Forms.TreeView>("treeView1");
             Assert.Equal(ListWrapper.mShapes, tree.Nodes.Cast<ShapeNode>().Select(n => n.Shape));
             Assert.Same(line, ((ANodeWithShape)tree.Nodes[2].Nodes[0]).Shape);
+
+            // A line through a horizontal direction follows the cursor.
+            Ui.Click("tsbInfPoint");
+            Ui.Drag(400, 100, 500, 100);
+            Ui.Click("tsbLine1P");
+            Ui.Drag(410, 100, 450, 300);
+            Assert.True(Ui.DistanceToLine(new PointF(450, 300), Last<HLine>()) < 0.01);
+        }
+
+        [Fact]
+        public void APointOnACurveSplitsTheArcItLandsOn()
+        {
+            Ui.NewForm();
+            Ui.Click("tsbCircle");
+            Ui.Drag(200, 200, 250, 200);
+            var circle = Last<HCircle>();
+            Ui.Click("tsbLine");
+            Ui.Drag(400, 100, 500, 100);
+            // The intersection with the line is off the circle.
+            Ui.Answer<SelectOneOfTwoForm>(d => d.SelectedRadio = 1);
+            Ui.Click("tsbPoint2L");
+            Ui.ClickAt(250, 200);
+            Ui.ClickAt(450, 100);
+            Assert.False(Last<HFinitePoint>().Exist);
+            Ui.Click("tsbPoint1L");
+            Ui.ClickAt(200, 250);
+            Assert.Same(circle, Last<HFinitePoint>().GetAncestor(0));
+            Assert.Equal(new PointF(200, 250), Last<HFinitePoint>().Location);
+
+            // O, A and B with A off the ellipse's axes; the arc from A to B is red.
+            PointAt(500, 400);
+            PointAt(560, 430);
+            PointAt(470, 440);
+            Ui.Click("tsbEllipse3P");
+            Ui.ClickAt(500, 400);
+            Ui.ClickAt(560, 430);
+            Ui.ClickAt(470, 440);
+            var ellipse = Last<HEllipse>();
+            ellipse.Styles[1].Color = Color.Red;
+            Ui.Click("tsbPoint1L");
+            Ui.ClickAt(521, 449);
+            Assert.Equal(new[] { Color.Black, Color.Red, Color.Red }.Select(c => c.ToArgb()), ellipse.Styles.Select(p => p.Color.ToArgb()));
         }
 
         [Fact]
@@ -92,11 +146,7 @@ namespace Weltalor.Tests
         public void IntersectionsGiveTheCrossingAndTwoAnswersAskWhichOne()
         {
             Ui.NewForm();
-            LineThrough(PointAt(100, 100), PointAt(300, 300));
-            LineThrough(PointAt(100, 300), PointAt(300, 100));
-            Ui.Click("tsbPoint2L");
-            Ui.ClickAt(150, 150);
-            Ui.ClickAt(150, 250);
+            CrossingOfTwoLines();
             Assert.Equal(200, Last<HFinitePoint>().X, 2);
             Assert.Equal(200, Last<HFinitePoint>().Y, 2);
 
@@ -169,6 +219,23 @@ namespace Weltalor.Tests
             Assert.Equal(new PointF(300, 300), b.Location);
             Assert.Equal(new PointF(200, 200), middle.Location);
             Assert.True(Ui.DistanceToLine(b.Location, line) < 0.01);
+
+            // The middle of a crossing vanishes with it and comes back with it.
+            Ui.NewForm();
+            CrossingOfTwoLines();
+            PointAt(500, 200);
+            Ui.Click("tsbPointMiddle");
+            Ui.ClickAt(200, 200);
+            Ui.ClickAt(500, 200);
+            middle = Last<HFinitePoint>();
+            Ui.Click("tsbSelect");
+            Ui.ClickAt(300, 100);
+            Ui.Click("tsbMove");
+            Ui.Drag(300, 100, 300, 500);
+            Assert.False(middle.Exist);
+            Ui.Drag(300, 500, 300, 100);
+            Assert.True(middle.Exist);
+            Assert.Equal(new PointF(350, 200), middle.Location);
         }
     }
 }

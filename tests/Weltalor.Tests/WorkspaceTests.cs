@@ -28,6 +28,14 @@ namespace Weltalor.Tests
             Ui.Click("tsbPointMiddle");
             Ui.ClickAt(100, 100);
             Ui.ClickAt(300, 100);
+            Ui.Click("tsbPoint");
+            Ui.ClickAt(200, 300);
+            Ui.ClickAt(280, 300);
+            Ui.ClickAt(200, 340);
+            Ui.Click("tsbEllipse3P");
+            Ui.ClickAt(200, 300);
+            Ui.ClickAt(280, 300);
+            Ui.ClickAt(200, 340);
             ListWrapper.mShapes[0].Label = "A";
             var tree = Ui.Find<TreeView>("treeView1");
             tree.SelectedNode = tree.Nodes[2];
@@ -38,7 +46,7 @@ namespace Weltalor.Tests
             using (Ui.Answer<Form>(message => { told = true; message.Close(); }))
                 form.OpenWorkspace(path);
             Assert.True(told);
-            Assert.Equal(4, tree.Nodes.Count);
+            Assert.Equal(8, tree.Nodes.Count);
 
             form.SaveWorkspace(path);
             style._PenColor_s = Color.Black;
@@ -50,7 +58,9 @@ namespace Weltalor.Tests
             File.Delete(path);
 
             var shapes = ListWrapper.mShapes;
-            Assert.Equal(4, shapes.Count);
+            Assert.Equal(8, shapes.Count);
+            // The ellipse is drawn through the point opposite to its marker (280, 300).
+            Assert.NotEqual(Color.White.ToArgb(), Ui.Pixel(120, 300).ToArgb());
             Assert.Equal(shapes, tree.Nodes.Cast<ShapeNode>().Select(n => n.Shape));
             Assert.Equal("A", shapes[0].Label);
             Assert.Equal(ShapeVisibility.Visible, shapes[0].Visibility);
