@@ -78,9 +78,11 @@ namespace Weltalor.Misc
 		
 			// gather more data
 			StackTrace st = new StackTrace();
-			// Frame 1 is the caller of this method, so one-argument calls record the wrapper
-			// overload.
+			// Frame 1 is the caller of this method; a call through the one-argument overload
+			// has its caller one frame further.
 			StackFrame sf = st.GetFrame(1);
+			if (sf.GetMethod().DeclaringType == typeof(ErrorHandler))
+				sf = st.GetFrame(2);
 			MethodBase method = sf.GetMethod();
 
 			newError.ChildNodes[0].InnerText = DateTime.Now.ToString();

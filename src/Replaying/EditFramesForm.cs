@@ -48,6 +48,7 @@ namespace Weltalor.Replaying
                 pB_Images.Image = null;
                 btn_AddImage.Enabled = false;
                 btn_DeleteImage.Enabled = false;
+                btnSaveImage.Enabled = false;
                 btnCopyImage.Enabled = false;
             }
             else
@@ -187,6 +188,8 @@ namespace Weltalor.Replaying
             }
             if (e.KeyChar == 27)//esc
             {
+                // Hiding the box raises its Leave handler, which then keeps the old tag.
+                tB_ImagesTags.Text = mFrames[lb_Steps.SelectedIndex].Images[lb_Images.SelectedIndex].Tag;
                 tB_ImagesTags.Visible = false;
             }
 
@@ -212,10 +215,8 @@ namespace Weltalor.Replaying
 
                 // FileMode.Create truncates an existing file, and OverwritePrompt has already
                 // asked the user.
-                FileStream fileSave = new FileStream(filename, FileMode.Create);
-
-                SelectedImage.Image.Save(fileSave, System.Drawing.Imaging.ImageFormat.Png);
-                fileSave.Close();
+                using (FileStream fileSave = new FileStream(filename, FileMode.Create))
+                    SelectedImage.Image.Save(fileSave, System.Drawing.Imaging.ImageFormat.Png);
             }
         }
 

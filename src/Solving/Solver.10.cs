@@ -223,7 +223,10 @@ namespace Weltalor.Solving
 
                 // Walks closed loops by always taking neighbour 0 and cutting the link it just
                 // used. An element is dropped from the list once it has no links left, and the
-                // walk ends when the list is empty.
+                // walk ends when the list is empty. mGraph keeps the elements, and the cut links
+                // are joined again after the walk.
+                mGraph = new List<SchemeLogicalPoint>(allLogicPointsList);
+                var cutLinks = new List<SchemeLogicalPoint>();
                 if (allLogicPointsList.Count > 1)
                 {
                     SchemeClosedSequence sequence = new SchemeClosedSequence();
@@ -238,6 +241,8 @@ namespace Weltalor.Solving
                         // throws. This holds only while the graph is made of closed loops.
                         currentPoint = currentPoint.GetNeighbour(0);
                         SchemeLogicalPoint.BreakConnection(currentPoint, prevPoint);
+                        cutLinks.Add(currentPoint);
+                        cutLinks.Add(prevPoint);
 
                         if (prevPoint.NeighbourCount == 0)
                             allLogicPointsList.Remove(prevPoint);
@@ -261,8 +266,8 @@ namespace Weltalor.Solving
                     }
                 }
 
-                // mGraph receives the list as it stands after the loop walk.
-                mGraph = allLogicPointsList;
+                for (int i = 0; i < cutLinks.Count; i += 2)
+                    SchemeLogicalPoint.MakeConnection(cutLinks[i], cutLinks[i + 1]);
             }
 
             public void GetIntersectionLines(List<HShapeAbstract> allShapes)

@@ -282,9 +282,9 @@ namespace Weltalor.Solving
                 {
                     var nii = (i + 1) % BaseLines.Length;
                     // Two points are hull neighbours when their positions differ by 1, or by
-                    // all.Count - 1 because of the wrap-around. For example, with 4 base points
-                    // all.Count is 5, so positions 0 and 4 are neighbours. When the difference is
-                    // other than these, a base edge between two hull points is still hidden.
+                    // posConPts.Count - 1 because of the wrap-around. For example, with a hull of
+                    // 5 points, positions 0 and 4 are neighbours. When the difference is other
+                    // than these, a base edge between two hull points is still hidden.
                     var d = Math.Abs(onlyBaseInds[i] - onlyBaseInds[nii]);
                     if (!BasePointsVisibilities[i] || !BasePointsVisibilities[nii])
                     {
@@ -293,7 +293,7 @@ namespace Weltalor.Solving
                         BaseLines[i].Styles[1].Imitate(penInvisible);
                         BaseVisibilities[i] = false;
                     }
-                    else if (d != 1 && d != all.Count - 1)
+                    else if (d != 1 && d != posConPts.Count - 1)
                     {
                         BaseLines[i].Styles[1].Imitate(penInvisible);
                         BaseVisibilities[i] = false;

@@ -393,11 +393,8 @@ namespace Weltalor.Solving {
                     pyr.Apex.P1.Visibility = ShapeVisibility.Invisible;
 
                 HFinitePoint point3;
-                // The apex's third projection doubles as footprint_Pi here. If it is hidden,
-                // footprint_Pi is hidden with it, unless the point is a vertex of a solid.
-                point3 = pyr.Apex.P3;
-                if (!pyr.IsPyramidPoint(point3) && !prism.IsPrismPoint(point3))
-                    point3.Visibility = ShapeVisibility.Invisible;
+                // The apex's third projection doubles as footprint_Pi here, so it stays visible
+                // through both passes and is hidden with the footprints at the end.
                 point3 = prism.BasePoints[0].P3;
                 if (!pyr.IsPyramidPoint(point3) && !prism.IsPrismPoint(point3))
                     point3.Visibility = ShapeVisibility.Invisible;

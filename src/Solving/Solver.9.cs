@@ -477,10 +477,11 @@ namespace Weltalor.Solving
 
 			public void CrossPoint(HedronAbstract hedra1, int pyr1Edge, int pyr2Edge, PunctureInfo probod)
 			{
-				// n1 starts as a row (edge times three) and n2 as a column; when the given solid
-				// is not Hedra1, the arithmetic swap exchanges the two raw values without a
-				// temporary.
-				int n1 = pyr1Edge * 3, n2 = pyr2Edge;
+				// As in CrossPoint above, the row is Hedra2's edge times three and the column is
+				// Hedra1's edge. n1 starts as the other solid's edge and n2 as the given solid's;
+				// when the given solid is not Hedra1, the arithmetic swap exchanges them without
+				// a temporary.
+				int n1 = pyr2Edge, n2 = pyr1Edge;
 
 				if (hedra1 != Hedra1)
 				{
@@ -488,6 +489,7 @@ namespace Weltalor.Solving
 					n2 = n1 - n2;
 					n1 -= n2;
 				}
+				n1 *= 3;
 
 				// The sealed check comes after the swap here, unlike the other adders, but nothing
 				// is written before it, so a sealed table is still left untouched.

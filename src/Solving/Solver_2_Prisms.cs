@@ -163,6 +163,7 @@ namespace Weltalor.Solving
                     // hidden unless they are also vertices of one of the prisms.
                     HideIfUnused(A.P3, prismMu, prismPi);
                     HideIfUnused(B.P3, prismMu, prismPi);
+                    HideIfUnused(B1.P3, prismMu, prismPi);
                 }
             }
             else if (gDir.X == 0)
@@ -330,6 +331,7 @@ namespace Weltalor.Solving
             { shape.Visibility = ShapeVisibility.Invisible; }
             // Both traces are hidden only after both passes, since each pass needs them.
             lNormal.Visibility = ShapeVisibility.Invisible; lMoveDir.Visibility = ShapeVisibility.Invisible;
+            toMakeVisible.Add(lNormal, lMoveDir);
 
             FinishSolvingUp(allShapes);
         }

@@ -58,7 +58,8 @@ namespace Weltalor.Solving
 
             public void UpdatePenInvisible(Pen samplePen)
             {
-                mPenInvisible.SetPenSpecs(PenVisible.Color, samplePen.Width, samplePen.DashStyle);
+                // As in the constructor, a transparent sample keeps the hidden edges transparent.
+                mPenInvisible.SetPenSpecs(samplePen.Color.ColorEquals(Color.Transparent) ? Color.Transparent : PenVisible.Color, samplePen.Width, samplePen.DashStyle);
             }
 
             internal static HedronInfo ConstructDefault()

@@ -116,9 +116,9 @@ namespace Weltalor.View3D
 
 		private void InitGraphics()
 		{
-			// The bitmap is rebuilt only when the box size changes. A zero width, as when
-			// minimised, keeps the old bitmap.
-			if (mImage == null || (pictureBox1.Width != 0 && (pictureBox1.Width != mImage.Width || pictureBox1.Height != mImage.Height)))
+			// The bitmap is rebuilt only when the box size changes. A zero width or height, as
+			// when minimised, keeps the old bitmap.
+			if (mImage == null || (pictureBox1.Width != 0 && pictureBox1.Height != 0 && (pictureBox1.Width != mImage.Width || pictureBox1.Height != mImage.Height)))
 			{
 				if (mImage != null)
 				{

@@ -96,6 +96,24 @@ namespace Weltalor.Tests
             var frame = Replayer.Save().Frames[0];
             Assert.Equal("Първи етап", frame.Comments);
             frame.Images.Add(new Frame.TaggedImage(new Bitmap(8, 8), "чертеж"));
+            // Opened again with no step selected, the dialog offers no image to save.
+            var saveEnabled = new bool[2];
+            Ui.Answer<EditFramesForm>(d =>
+            {
+                var steps = (ListBox)d.Controls.Find("lb_Steps", true)[0];
+                var save = d.Controls.Find("btnSaveImage", true)[0];
+                steps.SelectedIndex = 0;
+                saveEnabled[0] = save.Enabled;
+                d.Close();
+            });
+            Button("btnEditFrames").PerformClick();
+            Ui.Answer<EditFramesForm>(d =>
+            {
+                saveEnabled[1] = d.Controls.Find("btnSaveImage", true)[0].Enabled;
+                d.Close();
+            });
+            Button("btnEditFrames").PerformClick();
+            Assert.Equal(new[] { true, false }, saveEnabled);
 
             Button("btnPlayStop").PerformClick();
             var commentsForm = Application.OpenForms.OfType<CommentsForm>().Single();

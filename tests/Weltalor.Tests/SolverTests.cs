@@ -96,7 +96,12 @@ namespace Weltalor.Tests
             Ui.Find<Button>("btnPlayStop").PerformClick();
             while (Replayer.CurrentShape != scheme.MainShape)
                 next.PerformClick();
-            Assert.True(Application.OpenForms.OfType<View3D.View3DForm>().Single().Visible);
+            var view3D = Application.OpenForms.OfType<View3D.View3DForm>().Single();
+            Assert.True(view3D.Visible);
+            // Shrunk to no picture at all, the 3D view keeps its drawing.
+            var size = view3D.ClientSize;
+            view3D.ClientSize = new Size(size.Width, 50);
+            view3D.ClientSize = size;
             Assert.True(Application.OpenForms.OfType<ImagesForm>().Single(f => f.Visible).Visible);
             Ui.Find<Button>("btnPlayStop").PerformClick();
         }
@@ -146,6 +151,16 @@ namespace Weltalor.Tests
             Assert.DoesNotContain(wrong, text);
         }
     
+
+        [Fact]
+        public void TheTracesOfTwoPrismsOnMuAndPiAreShownInTheResult()
+        {
+            Solve(Task("Prism; A0 5 7 6; A 2 2 0; B 6 3 0; C 3 6 0", "Prism; D0 6 2 2; D 0 1 1; E 0 7 1; F 0 4 6"));
+
+            var traces = ListWrapper.mShapes.OfType<HLine>().Where(l => l.Label == "mα" || l.Label == "pα").ToList();
+            Assert.Equal(2, traces.Count);
+            Assert.All(traces, trace => Assert.Equal(ShapeVisibility.Visible, trace.Visibility));
+        }
 
         [Fact]
         public void AFileThatIsNoTaskOrATaskTheSolverCannotFinishLeavesTheDrawingAsItWas()
