@@ -89,6 +89,7 @@ namespace Weltalor.CustomControls
                     p = new Pen(Color.Black, thickness);
 
                 e.Graphics.DrawLine(p, e.Bounds.Left, pY, e.Bounds.Right, pY);
+                p.Dispose();
             }
             else if (this._styleMode == StyleMode.DashStyle)
             {
@@ -102,6 +103,7 @@ namespace Weltalor.CustomControls
 
                 p.DashStyle = dashStyle;
                 e.Graphics.DrawLine(p, e.Bounds.Left, pY, e.Bounds.Right, pY);
+                p.Dispose();
             }
             else
             {

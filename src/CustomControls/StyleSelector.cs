@@ -71,6 +71,7 @@ namespace Weltalor.CustomControls
         {
             InitializeComponent();
             Size = new Size(142, 22);
+            ShowSpecs();
         }
 
         private void ShowSpecs()

@@ -37,9 +37,9 @@ namespace Weltalor.CustomControls
                 case 0x302:
                     // This is WM_PASTE, and the default paste is replaced. Digits are kept and
                     // other characters are dropped. The first '.' or ',' becomes the separator
-                    // only if neither the pasted text so far nor the current Text holds one. For
-                    // example, pasting "1,234.5" into an empty box with '.' as separator inserts
-                    // "1.2345".
+                    // only if neither the pasted text so far nor the text outside the selection
+                    // holds one. For example, pasting "1,234.5" into an empty box with '.' as
+                    // separator inserts "1.2345".
                     var clipboardText = Clipboard.GetText();
                     if (clipboardText != null)
                     {
@@ -50,7 +50,7 @@ namespace Weltalor.CustomControls
                             if (Char.IsDigit(clipboardText[i]))
                                 insertText += clipboardText[i];
                             else if ((".,".Contains(clipboardText[i]) && !(insertText.Contains(decimalSeparator)) &&
-                                      !(Text.Contains(decimalSeparator))))
+                                      !(currentText.Contains(decimalSeparator))))
                                 insertText += decimalSeparator;
                         }
                         var r = SelectionStart;
@@ -66,10 +66,12 @@ namespace Weltalor.CustomControls
                     if (((ushort)(int)m.WParam) == decimalSeparator)
                     {
                         // The separator is accepted only once, never at the start and never right
-                        // after '-'. It is inserted by hand, and the caret is moved past it.
-                        if (start != 0 && (!Text.Contains(decimalSeparator)) && Text[start - 1] != '-')
+                        // after '-'. It replaces the selection by hand, and the caret is moved past
+                        // it.
+                        var rest = Text.Remove(start, selectionLength);
+                        if (start != 0 && (!rest.Contains(decimalSeparator)) && rest[start - 1] != '-')
                         {
-                            Text = Text.Insert(start, ((char)(int)m.WParam).ToString());
+                            Text = rest.Insert(start, ((char)(int)m.WParam).ToString());
                             SelectionStart = start + 1;
                             return;
                         }
@@ -110,13 +112,12 @@ namespace Weltalor.CustomControls
         {
             get
             {
-                // An empty box yields PositiveInfinity as a "no value" marker.
-                if (Text == "")
+                // An empty box, or one that holds no number yet such as a lone '-', yields
+                // PositiveInfinity as a "no value" marker.
+                float value;
+                if (!float.TryParse(Text.Replace(decimalSeparator == ',' ? '.' : ',', decimalSeparator), out value))
                     return Single.PositiveInfinity;
-                if (decimalSeparator == ',')
-                    return float.Parse(Text.Replace('.', decimalSeparator));
-                else
-                    return float.Parse(Text.Replace(',', decimalSeparator));
+                return value;
             }
             set
             {

@@ -297,6 +297,7 @@ namespace Weltalor.PropertyEditor
                 // Fixed width 2 keeps every dash pattern visible in the small preview.
                 p.DashStyle = ds;
                 e.Graphics.DrawLine(p, e.Bounds.Left, y, e.Bounds.Right, y);
+                p.Dispose();
             }
         }
         private void cb_Thickness_DrawItem(object sender, DrawItemEventArgs e)
@@ -313,17 +314,20 @@ namespace Weltalor.PropertyEditor
                 else                
                     p = new Pen(Color.Black, value);                
                 e.Graphics.DrawLine(p, e.Bounds.Left, y, e.Bounds.Right, y);
+                p.Dispose();
             }
         }
         private void cbi_DashStyle_SelectedIndexChanged(object sender, EventArgs e)
         {
             ComboBoxIndexed cbb = (ComboBoxIndexed)sender;
-            mSelectedCurve.Styles[cbb._PropertyIndex].DashStyle = (DashStyle)cbb.SelectedItem;
+            if (cbb.SelectedIndex != -1)
+                mSelectedCurve.Styles[cbb._PropertyIndex].DashStyle = (DashStyle)cbb.SelectedItem;
         }
         private void cbi_Thickness_SelectedIndexChanged(object sender, EventArgs e)
         {
             ComboBoxIndexed cbb = (ComboBoxIndexed)sender;
-            mSelectedCurve.Styles[cbb._PropertyIndex].Width = (float)cbb.SelectedItem;
+            if (cbb.SelectedIndex != -1)
+                mSelectedCurve.Styles[cbb._PropertyIndex].Width = (float)cbb.SelectedItem;
         }
         private void ddcp_SelectedColorChanged(object sender, EventArgs e)
         {

@@ -49,8 +49,10 @@ namespace Weltalor.PropertyEditor
 
         private void cbbSize_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // All listed sizes are whole numbers, so the int cast loses nothing.
-            mSelectedPoint.Size = (int)((float)cbbSize.SelectedItem);
+            // All listed sizes are whole numbers, so the int cast loses nothing. A size that is
+            // not listed leaves no selection and the point as it is.
+            if (cbbSize.SelectedIndex != -1)
+                mSelectedPoint.Size = (int)((float)cbbSize.SelectedItem);
         }
 
         private void cbbSize_DrawItem(object sender, DrawItemEventArgs e)
@@ -71,10 +73,12 @@ namespace Weltalor.PropertyEditor
                 if (mSelectedPoint is HFinitePoint)
                 {
                     e.Graphics.SmoothingMode = SmoothingMode.HighQuality;
-                    e.Graphics.FillEllipse(new SolidBrush(c), x - value / 2, y - value / 2, value, value);
+                    using (var brush = new SolidBrush(c))
+                        e.Graphics.FillEllipse(brush, x - value / 2, y - value / 2, value, value);
                 }
                 else
-                    e.Graphics.DrawLine(new Pen(c, value), e.Bounds.Left, y, e.Bounds.Right, y);
+                    using (var pen = new Pen(c, value))
+                        e.Graphics.DrawLine(pen, e.Bounds.Left, y, e.Bounds.Right, y);
             }
         }
         int GetIndexOf(ComboBox cbb, object value)

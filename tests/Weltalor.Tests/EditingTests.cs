@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Weltalor.CustomControls;
 using Weltalor.CustomControls.ColorPicker;
+using Weltalor.CustomControls.PenEditorControl;
 using Weltalor.CustomControls.PropertyGridX;
 using Weltalor.Shapes;
 using Weltalor.ShapesTreeView;
@@ -204,6 +205,20 @@ namespace Weltalor.Tests
             Assert.Equal(ShapeVisibility.Invisible, a.Visibility);
             Ui.ClickAt(400, 400);
             Assert.Equal(Color.White.ToArgb(), Ui.Pixel(100, 100).ToArgb());
+
+            // A piece of a line that the main row made red can be made black again in its own row.
+            PointAt(300, 100);
+            PointAt(500, 100);
+            var line = LineThrough(300, 100, 500, 100);
+            Ui.ClickAt(400, 400);
+            Ui.ClickAt(400, 100);
+            var colours = AllControls(Grid).OfType<PenEditor>().OrderBy(ed => ed.Top)
+                .Select(ed => AllControls(ed).OfType<DropDownColorPicker>().Single()).ToList();
+            var black = line.Styles[0].Color;
+            colours[0].SelectedColor = Color.Red;
+            Assert.All(line.Styles, style => Assert.Equal(Color.Red.ToArgb(), style.Color.ToArgb()));
+            colours[1].SelectedColor = black;
+            Assert.Single(line.Styles, style => style.Color.ToArgb() == Color.Black.ToArgb());
         }
 
         [Fact]
@@ -242,7 +257,8 @@ namespace Weltalor.Tests
             var style = Ui.Find<StyleSelector>("styleSelector");
             style._PenColor_s = Color.Blue;
             style._PenWidth_s = 3;
-            Ui.Find<DropDownColorPicker>("backColorPicker").SelectedColor = Color.Yellow;
+            var backColorPicker = Ui.Find<DropDownColorPicker>("backColorPicker");
+            backColorPicker.SelectedColor = Color.Yellow;
 
             Ui.Click("tsbCircle");
             Ui.Drag(200, 200, 250, 200);
@@ -251,9 +267,21 @@ namespace Weltalor.Tests
             Assert.Equal(Color.Blue.ToArgb(), circle.Color.ToArgb());
             Assert.Equal(Color.Yellow.ToArgb(), Ui.Pixel(10, 10).ToArgb());
             Assert.Equal(Color.Blue.ToArgb(), Ui.Pixel(250, 200).ToArgb());
-            Ui.Find<DropDownColorPicker>("backColorPicker").SelectedColor = Color.White;
+
+            // A colour that no cell of the drop-down's palette holds is kept in a cell of its own
+            // and shown selected there.
+            var custom = Color.FromArgb(255, 10, 20, 30);
+            backColorPicker.SelectedColor = custom;
+            Ui.Raise(backColorPicker, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));
+            var dropDown = Application.OpenForms.Cast<Form>().Single(f => f.GetType().Name == "ColorPickerTabbedDropDownContainer");
+            var grid = dropDown.Controls.Find("colorPickerGrid", true).Single();
+            var shown = (Color)grid.GetType().GetProperty("SelectedColor").GetValue(grid);
+            dropDown.Hide();
+
+            backColorPicker.SelectedColor = Color.White;
             style._PenColor_s = Color.Black;
             style._PenWidth_s = 1;
+            Assert.Equal(custom.ToArgb(), shown.ToArgb());
         }
     }
 }

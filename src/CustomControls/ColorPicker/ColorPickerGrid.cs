@@ -261,7 +261,7 @@ namespace Weltalor.CustomControls.ColorPicker
             for (int i = 0; i < len; i++)
                 if (value.ToArgb() == mCellsArray[i].Color.ToArgb())
                     mSelectedCell = i;
-            //2) If not predefined, remember the color in a manner depending on whether the last cell is white
+            //2) If not predefined, remember the color in a manner depending on whether the last cell is white, and select its cell
             if (mSelectedCell == -1)
             {
                 int whiteValue = Color.White.ToArgb();
@@ -273,6 +273,7 @@ namespace Weltalor.CustomControls.ColorPicker
                         if (mCellsArray[i].Color.ToArgb() == whiteValue)
                         {
                             mCellsArray[i].Color = value;
+                            mSelectedCell = i;
                             break;
                         }
                 }
@@ -281,6 +282,7 @@ namespace Weltalor.CustomControls.ColorPicker
                     for (int i=cPredefinedColorsCount; i<len-1; i++)
                         mCellsArray[i].Color = mCellsArray[i + 1].Color;
                     mCellsArray[len - 1].Color = value;
+                    mSelectedCell = len - 1;
                 }
             }
         }
@@ -348,6 +350,7 @@ namespace Weltalor.CustomControls.ColorPicker
             if (mCellsArray != null)
                 foreach (ColorCell x in mCellsArray)
                     x.UpdateBounds();
+            Invalidate();
 
         }
 

@@ -429,12 +429,12 @@ namespace Weltalor.CustomControls.ColorPicker
                 Rectangle rect = pBBigColorRect.DisplayRectangle;
 
                 gr.Clear(CurrentRainbowColor);
-                LinearGradientBrush whiteToTransparentWhiteGradientBrush = new LinearGradientBrush(rect,
-                    Color.FromArgb(255, 255, 255, 255), Color.FromArgb(0, 255, 255, 255), LinearGradientMode.Horizontal);
-                gr.FillRectangle(whiteToTransparentWhiteGradientBrush, rect);
-                LinearGradientBrush whiteToBlackGradientBrush = new LinearGradientBrush(rect,
-                    Color.FromArgb(0, 0, 0, 0), Color.FromArgb(255, 0, 0, 0), LinearGradientMode.Vertical);
-                gr.FillRectangle(whiteToBlackGradientBrush, rect);
+                using (LinearGradientBrush whiteToTransparentWhiteGradientBrush = new LinearGradientBrush(rect,
+                    Color.FromArgb(255, 255, 255, 255), Color.FromArgb(0, 255, 255, 255), LinearGradientMode.Horizontal))
+                    gr.FillRectangle(whiteToTransparentWhiteGradientBrush, rect);
+                using (LinearGradientBrush whiteToBlackGradientBrush = new LinearGradientBrush(rect,
+                    Color.FromArgb(0, 0, 0, 0), Color.FromArgb(255, 0, 0, 0), LinearGradientMode.Vertical))
+                    gr.FillRectangle(whiteToBlackGradientBrush, rect);
             }
 
             pBBigColorRect.Refresh();
@@ -548,6 +548,8 @@ namespace Weltalor.CustomControls.ColorPicker
             {
                 components.Dispose();
             }
+            if (disposing && mBigColorRectangleBmp != null)
+                mBigColorRectangleBmp.Dispose();
             base.Dispose(disposing);
         }
 

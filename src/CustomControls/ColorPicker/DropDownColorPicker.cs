@@ -190,7 +190,7 @@ namespace Weltalor.CustomControls.ColorPicker
 			var screen = Screen.FromControl(this);
 
 			// position the container below if there's room, otherwise position it above
-			if (bottom + sColorPickerContainer.Height > screen.Bounds.Height)
+			if (bottom + sColorPickerContainer.Height > screen.Bounds.Bottom)
 				p.Y = left.Y - sColorPickerContainer.Height;
 			else
 				p.Y = left.Y + Height;

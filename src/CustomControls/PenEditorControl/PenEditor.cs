@@ -88,11 +88,13 @@ namespace Weltalor.CustomControls.PenEditorControl
                 // different.
                 if (value.ToArgb() != this.dropDownColorPicker1.SelectedColor.ToArgb())
                 {
-                    // The child's change handler stays silent while events are suspended. Exactly
-                    // one SelectionChanged, naming Color, is raised below instead.
+                    // The child's change handler stays silent while events are suspended, so the
+                    // stored specs are taken here. Exactly one SelectionChanged, naming Color, is
+                    // raised below instead.
                     this.SuspendEvents();
                     this.dropDownColorPicker1.SelectedColor = value;
                     this.ResumeEvents();
+                    this.mSelectedPenSpecs = this.CurrentSelection;
                     if (this.SelectionChanged != null)
                     {
                         this.SelectionChanged(this, new PenEditorSelectionChangedEventArgs(PenSpecsProperty.Color));
@@ -122,6 +124,7 @@ namespace Weltalor.CustomControls.PenEditorControl
                     this.SuspendEvents();
                     this.cB_PenDashStyle.SelectedDashStyle = value;
                     this.ResumeEvents();
+                    this.mSelectedPenSpecs = this.CurrentSelection;
                     if (this.SelectionChanged != null)
                     {
                         this.SelectionChanged(this, new PenEditorSelectionChangedEventArgs(PenSpecsProperty.DashStyle));
@@ -151,6 +154,7 @@ namespace Weltalor.CustomControls.PenEditorControl
                     this.SuspendEvents();
                     this.cB_PenWidth.SelectedWidth = value;
                     this.ResumeEvents();
+                    this.mSelectedPenSpecs = this.CurrentSelection;
                     if (this.SelectionChanged != null)
                     {
                         this.SelectionChanged(this, new PenEditorSelectionChangedEventArgs(PenSpecsProperty.Width));
@@ -274,6 +278,7 @@ namespace Weltalor.CustomControls.PenEditorControl
         /// </summary>
         protected override void OnSizeChanged(EventArgs e)
         {
+            base.OnSizeChanged(e);
             // Each part gets a third of the width, and the dash style combobox takes the
             // remainder. For example, Width 136 gives widths of 45, 45 and 46, starting at 0, 45
             // and 90.

@@ -51,13 +51,12 @@ namespace Weltalor.CustomControls.PropertyGridX
         public HShapeAbstract[] SelectedObjects
         {
             get { return mSelectedObjects; }
-            // A null value keeps the current layout. An empty array rebuilds it with no properties
-            // and no verbs.
+            // A null value counts as an empty array: the layout is rebuilt with no properties and
+            // no verbs.
             set
             {
-                mSelectedObjects = value;
-                if (mSelectedObjects != null)
-                    UpdateProperdyGridX();
+                mSelectedObjects = value ?? new HShapeAbstract[0];
+                UpdateProperdyGridX();
             }
         }
 
@@ -780,17 +779,16 @@ namespace Weltalor.CustomControls.PropertyGridX
             }
 
             /// <summary>
-            /// Shows the shared value, or -1 when the selected objects differ. The unboxing casts
-            /// need the property to hold a float. Setting Value throws if the number lies outside
-            /// the editor's range of -10000 to 10000.
+            /// Shows the shared value, or -1 when the selected objects differ. Setting Value throws
+            /// if the number lies outside the editor's range of -10000 to 10000.
             /// </summary>
             public void UpdateEditor()
             {
-                float v = (float)mProp.Prop.GetValue(Owner.mSelectedObjects[0], null);
+                float v = Convert.ToSingle(mProp.Prop.GetValue(Owner.mSelectedObjects[0], null));
                 float vv;
                 foreach (var obj in Owner.mSelectedObjects)
                 {
-                    vv = (float)mProp.Prop.GetValue(obj, null);
+                    vv = Convert.ToSingle(mProp.Prop.GetValue(obj, null));
                     if (v != vv)
                     {
                         v = -1;
