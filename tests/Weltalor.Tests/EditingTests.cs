@@ -143,13 +143,9 @@ namespace Weltalor.Tests
             Ui.Click("tsbLine");
             Ui.Drag(100, 200, 200, 200);
             var line = ListWrapper.mShapes.OfType<HLine>().Single();
-            var o = PointAt(300, 300);
-            var e = PointAt(380, 300);
-            PointAt(300, 340);
-            Ui.Click("tsbEllipse3P");
-            Ui.ClickAt(300, 300);
-            Ui.ClickAt(380, 300);
-            Ui.ClickAt(300, 340);
+            var ellipse = Ui.Ellipse(new Point(300, 300), new Point(380, 300), new Point(300, 340));
+            var o = (HFinitePoint)ellipse.GetAncestor(0);
+            var e = (HFinitePoint)ellipse.GetAncestor(1);
 
             Ui.Click("tsbHand");
             Ui.Drag(10, 10, 30, 50);

@@ -97,14 +97,7 @@ namespace Weltalor.Tests
             Assert.Equal(new PointF(200, 250), Last<HFinitePoint>().Location);
 
             // O, A and B with A off the ellipse's axes; the arc from A to B is red.
-            PointAt(500, 400);
-            PointAt(560, 430);
-            PointAt(470, 440);
-            Ui.Click("tsbEllipse3P");
-            Ui.ClickAt(500, 400);
-            Ui.ClickAt(560, 430);
-            Ui.ClickAt(470, 440);
-            var ellipse = Last<HEllipse>();
+            var ellipse = Ui.Ellipse(new Point(500, 400), new Point(560, 430), new Point(470, 440));
             ellipse.Styles[1].Color = Color.Red;
             Ui.Click("tsbPoint1L");
             Ui.ClickAt(521, 449);

@@ -73,6 +73,20 @@ namespace Weltalor.Tests
             item.PerformClick();
         }
 
+        /// <summary>
+        /// Draws the points O, A and B, then the ellipse with centre O through A and B.
+        /// </summary>
+        public static HEllipse Ellipse(Point o, Point a, Point b)
+        {
+            Click("tsbPoint");
+            foreach (var p in new[] { o, a, b })
+                ClickAt(p.X, p.Y);
+            Click("tsbEllipse3P");
+            foreach (var p in new[] { o, a, b })
+                ClickAt(p.X, p.Y);
+            return ListWrapper.mShapes.OfType<HEllipse>().Last();
+        }
+
         public static void Raise(Control control, string method, EventArgs e)
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { e.GetType() }, null)

@@ -28,14 +28,7 @@ namespace Weltalor.Tests
             Ui.Click("tsbPointMiddle");
             Ui.ClickAt(100, 100);
             Ui.ClickAt(300, 100);
-            Ui.Click("tsbPoint");
-            Ui.ClickAt(200, 300);
-            Ui.ClickAt(280, 300);
-            Ui.ClickAt(200, 340);
-            Ui.Click("tsbEllipse3P");
-            Ui.ClickAt(200, 300);
-            Ui.ClickAt(280, 300);
-            Ui.ClickAt(200, 340);
+            Ui.Ellipse(new Point(200, 300), new Point(280, 300), new Point(200, 340));
             ListWrapper.mShapes[0].Label = "A";
             var tree = Ui.Find<TreeView>("treeView1");
             tree.SelectedNode = tree.Nodes[2];
