@@ -108,7 +108,7 @@ namespace Weltalor.Tests
     
 
         [Theory]
-        // μ/π, a base vertex on x′ (Solver.5 passed the x′ ticks for the y′ crossing)
+        // μ/π, a base vertex on x′ (the pyramid+prism μ/π solving passed the x′ ticks for the y′ crossing)
         [InlineData("Pyramid; S 2 6 8; A 6 0 0; B 4 2 0; C 1 6 0", "Prism; D0 4 1 4; D 0 4 5; E 0 8 6; F 0 6 9", "A′ S′ 0.58 0.8478|B′ S′ 0.6182 0.8444|C′ S′ 0.6744 0.8133")]
         // two prisms on μ (a middle axis was passed with no second trace)
         [InlineData("Prism; A0 5 8 2; A 3 1 0; B 5 5 0; C 6 3 0", "Prism; D0 1 4 9; D 6 8 0; E 8 2 0; F 3 9 0", "A′ A°′ 0.6534 0.8963|B′ B°′ 0.098 0.3484|C′ C°′ 0.147 0.2903|D′ D°′ 0.1333 0.1911")]
