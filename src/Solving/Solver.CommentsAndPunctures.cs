@@ -112,7 +112,7 @@ namespace Weltalor.Solving
 						lastB = String.Format("Тъй като основата на {0} лежи в {1}, то трябва да изобразим и {2}та диря {3}′{7}: {4}′{7}∩{5}={6}{7}, {6}{7}∈{3}′{7}, {3}′{7}∥{3}′α. ", prism2.Name, plane2.Symbol, plane2.NthF, plane2.Char, plane.Char, middleAxis.Label, jnctPoint.Label, planeName);
 					}
 					return lastA + String.Format(" {0}∈{1}′{2}, {1}′{2}∥{1}′α. ", prism1.BasePoints[i1].Name_Prime, plane.Char, planeName) + lastB + String.Format("Нека {0}′{10} пресича страните на основата {1} в точките {2} и {3}. Следователно равнината {10} сече призмата {4} в успоредника {2}{3}{5}{6}, а точките {7}={8}∩{2}{5} и {9}= {8}∩{3}{6} са търсените прободи.",
-            plane2.Char, prism2.BaseName_Prime, punct1.BaseProbod.Label, punct2.BaseProbod.Label, prism2.Name_Prime, punct2.Base2Probod.Label, punct1.Base2Probod.Label, punct1.Puncture.Label, prism1.PostEdgeNames_Primes[i1], punct2.Puncture.Label, planeName);
+            plane2.Char, prism2.BaseName_Prime, punct1.BasePuncture.Label, punct2.BasePuncture.Label, prism2.Name_Prime, punct2.Base2Puncture.Label, punct1.Base2Puncture.Label, punct1.Puncture.Label, prism1.PostEdgeNames_Primes[i1], punct2.Puncture.Label, planeName);
 				}
 
 				public static string CaseP2(Prism prism1, Prism prism2)
@@ -354,7 +354,7 @@ namespace Weltalor.Solving
 		private partial class PunctureTable
 		{
 			private PunctureInfo[,] mTable;
-			public List<PunctureInfo> ProbodInfos = new List<PunctureInfo>(10);
+			public List<PunctureInfo> PunctureInfos = new List<PunctureInfo>(10);
 
 			private List<PunctureTable.SegmentTriplet> mSegments = new List<SegmentTriplet>();
 
@@ -375,12 +375,12 @@ namespace Weltalor.Solving
 				mTable = new PunctureInfo[mRowMax, mColMax];
 				mHedra1 = hedra1;
 				mHedra2 = hedra2;
-				mProbodString = new string[mRowMax];
+				mPunctureStrings = new string[mRowMax];
 				for (int index = 0; index < mRowMax; index++)
 				{
 					// Each row starts as a string of dashes, one per column, so a recorded
 					// puncture can be marked by replacing the character at its column index.
-					mProbodString[index] = '-'.FillUp(mColMax);
+					mPunctureStrings[index] = '-'.FillUp(mColMax);
 				}
 			}
 
@@ -400,7 +400,7 @@ namespace Weltalor.Solving
 				}
 			}
 
-			public void Hedra1IntersHedra2(int edge1, int wall2, PunctureInfo probod)
+			public void Hedra1IntersHedra2(int edge1, int wall2, PunctureInfo puncture)
 			{
 				if (mSealed)
 				{
@@ -410,43 +410,43 @@ namespace Weltalor.Solving
 				// punctures of a first-solid edge through that wall, row +1 holds second-solid
 				// edge punctures, and row *3 holds edge-edge crossings. Example with wall2 = 2 and
 				// edge1 = 4: cell [8, 4].
-				mTable[wall2 * 3 + 2, edge1] = probod;
-				ProbodInfos.Add(probod);
+				mTable[wall2 * 3 + 2, edge1] = puncture;
+				PunctureInfos.Add(puncture);
 
 				// This row marks the cell with the first character of the puncture's label, while
 				// the other adders write 'X'; an empty label would throw here.
-				mProbodString[(wall2 * 3) + 2] = mProbodString[(wall2 * 3) + 2].Replace(edge1, probod.Puncture.Label[0]);
+				mPunctureStrings[(wall2 * 3) + 2] = mPunctureStrings[(wall2 * 3) + 2].Replace(edge1, puncture.Puncture.Label[0]);
 			}
 
 			/// <summary>
 			/// Добавя пробод, намерен от втората призма и пронизващ първата призма.
 			/// </summary>
-			public void Hedra2IntersHedra1(int edge2, int wall1, PunctureInfo probod)
+			public void Hedra2IntersHedra1(int edge2, int wall1, PunctureInfo puncture)
 			{
 				if (mSealed)
 				{
 					throw new Exception("Tried to add a probod while the table was sealed");
 				}
 
-				mTable[edge2 * 3 + 1, wall1] = probod;
-				ProbodInfos.Add(probod);
+				mTable[edge2 * 3 + 1, wall1] = puncture;
+				PunctureInfos.Add(puncture);
 
-				mProbodString[(edge2 * 3) + 1] = mProbodString[(edge2 * 3) + 1].Replace(wall1, 'X');
+				mPunctureStrings[(edge2 * 3) + 1] = mPunctureStrings[(edge2 * 3) + 1].Replace(wall1, 'X');
 			}
 
-			public void CrossPoint(int pyr1Edge, int pyr2Edge, PunctureInfo probod)
+			public void CrossPoint(int pyr1Edge, int pyr2Edge, PunctureInfo puncture)
 			{
 				if (mSealed)
 				{
 					throw new Exception("Tried to add a probod while the table was sealed");
 				}
-				mTable[pyr2Edge * 3, pyr1Edge] = probod;
-				ProbodInfos.Add(probod);
+				mTable[pyr2Edge * 3, pyr1Edge] = puncture;
+				PunctureInfos.Add(puncture);
 
-				mProbodString[(pyr2Edge * 3)] = mProbodString[(pyr2Edge * 3)].Replace(pyr1Edge, 'X');
+				mPunctureStrings[(pyr2Edge * 3)] = mPunctureStrings[(pyr2Edge * 3)].Replace(pyr1Edge, 'X');
 			}
 
-			public void HedraRegularIntersection(HedronAbstract intersecter_1, int edge_1, int wall_2, PunctureInfo probod)
+			public void HedraRegularIntersection(HedronAbstract intersecter_1, int edge_1, int wall_2, PunctureInfo puncture)
 			{
 				if (mSealed)
 				{
@@ -469,13 +469,13 @@ namespace Weltalor.Solving
 					n1 = wall_2;
 				}
 
-				mTable[n2, n1] = probod;
-				ProbodInfos.Add(probod);
+				mTable[n2, n1] = puncture;
+				PunctureInfos.Add(puncture);
 
-				mProbodString[n2] = mProbodString[n2].Replace(n1, 'X');
+				mPunctureStrings[n2] = mPunctureStrings[n2].Replace(n1, 'X');
 			}
 
-			public void CrossPoint(HedronAbstract hedra1, int pyr1Edge, int pyr2Edge, PunctureInfo probod)
+			public void CrossPoint(HedronAbstract hedra1, int pyr1Edge, int pyr2Edge, PunctureInfo puncture)
 			{
 				// As in CrossPoint above, the row is Hedra2's edge times three and the column is
 				// Hedra1's edge. n1 starts as the other solid's edge and n2 as the given solid's;
@@ -497,24 +497,24 @@ namespace Weltalor.Solving
 				{
 					throw new Exception("Tried to add a probod while the table was sealed");
 				}
-				mTable[n1, n2] = probod;
-				ProbodInfos.Add(probod);
+				mTable[n1, n2] = puncture;
+				PunctureInfos.Add(puncture);
 
-				mProbodString[n1] = mProbodString[n1].Replace(n2, 'X');
+				mPunctureStrings[n1] = mPunctureStrings[n1].Replace(n2, 'X');
 			}
 
-			public string[] mProbodString;
+			public string[] mPunctureStrings;
 			HedronAbstract mHedra1;
 			HedronAbstract mHedra2;
 
-			public int NumberOfProbods { get { return this.ProbodInfos.Count; } }
+			public int NumberOfPunctures { get { return this.PunctureInfos.Count; } }
 
 			public void Seal(Pen penNormal, Pen penInvisibles)
 			{
 				// Sealing must precede unwinding so no puncture can be added while the segment
 				// graph is being built from the table.
 				mSealed = true;
-				UnwindTable_neXT(penNormal, penInvisibles);
+				UnwindTable(penNormal, penInvisibles);
 			}
 
 			void CreateLines(List<SchemePurePoint> graph, Pen penNormal, Pen penInvisibles)

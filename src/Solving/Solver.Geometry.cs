@@ -14,7 +14,7 @@ namespace Weltalor.Solving
     {
         public enum Solving_Plane { Mu = 0, Nu = 1, Pi = 2, Undefined = -1 }
 
-        enum VisibiliyState { UnknownVisibility, Visibile, Invisible }
+        enum VisibilityState { UnknownVisibility, Visibile, Invisible }
 
         private partial class CoordinateSystem
         {
@@ -46,9 +46,9 @@ namespace Weltalor.Solving
             public class AxisWithPoints
             {
                 public HLine Axis;
-                public CoordinatedArrayNew Pts;
+                public CoordinatedArray Pts;
 
-                public AxisWithPoints(HLine axis, CoordinatedArrayNew pts)
+                public AxisWithPoints(HLine axis, CoordinatedArray pts)
                 {
                     this.Axis = axis;
                     this.Pts = pts;
@@ -60,11 +60,11 @@ namespace Weltalor.Solving
         /// Points are keyed by their coordinate cast to float, so two doubles that round to the
         /// same float share one slot.
         /// </summary>
-        private class CoordinatedArrayNew
+        private class CoordinatedArray
         {
             private Dictionary<float, HFinitePoint> data;
 
-            public CoordinatedArrayNew()
+            public CoordinatedArray()
             {
                 data = new Dictionary<float, HFinitePoint>(4);
             }

@@ -19,7 +19,7 @@ namespace Weltalor.Solving
 		#region Intersection Processing
 		static void ProcessOneWayHedraIntersection(HedronAbstract intersecter_1, HedronAbstract intersectee_2,
 			HShapeAbstract planer_1, HShapeAbstract planer_2, Pen auxPen, PunctureTable punctureTable, List<HShapeAbstract> allShapes,
-			List<HShapeAbstract> toMakeVisible, HLine middleAxis, CoordinatedArrayNew axisPoints, HFinitePoint systemCenter, HLine orientationAxis1, HLine orientationAxis2,
+			List<HShapeAbstract> toMakeVisible, HLine middleAxis, CoordinatedArray axisPoints, HFinitePoint systemCenter, HLine orientationAxis1, HLine orientationAxis2,
 			ref int axisXIntersectionCount, ref int intersectionLabels)
 		{
 			#region Initialization
@@ -147,18 +147,18 @@ namespace Weltalor.Solving
 						// creating a second one.
 						if(hedron2IsFirstintersectee)//attention when mixing hedrons, secondInformation will be stacked, so references are kept
 						{
-							PunctureInfo camp1 = punctureTable.GetProbodInfo_Cross(j2, i1);
-							if(intersectee_2 is Prism) camp1.Base2Probod = prism_2.BasePoints2[j2].P;
+							PunctureInfo camp1 = punctureTable.GetCrossPunctureInfo(j2, i1);
+							if(intersectee_2 is Prism) camp1.Base2Puncture = prism_2.BasePoints2[j2].P;
 							intersectionPoints.Add(camp1);
 						}
 						else
 						{
 							// Cross Intersection - we know that line segment +alpha1 pierces +ій ръб
 							CrossIntersection(auxPen, intersectionLabels++, intersecter_1, intersectee_2, i1, j2, allShapes, toMakeInvisible, toMakeVisible, punctureTable);
-							PunctureInfo camp1 = punctureTable.ProbodInfos.Last();
+							PunctureInfo camp1 = punctureTable.PunctureInfos.Last();
 							
 							//Raise the height of the puncture point to the same height as the cross point, when the prism base vertex is touched by the line
-							if(intersectee_2 is Prism) camp1.Base2Probod = prism_2.BasePoints2[j2].P;
+							if(intersectee_2 is Prism) camp1.Base2Puncture = prism_2.BasePoints2[j2].P;
 							
 							intersectionPoints.Add(camp1);
 						}
@@ -174,7 +174,7 @@ namespace Weltalor.Solving
 							RegularIntersection(alpha2, auxPen, intersectionLabels, intersectee_2, intersecter_1, i1, j1, 
 							                    allShapes, toMakeInvisible, toMakeVisible, punctureTable);
 							
-							intersectionPoints.Add(punctureTable.ProbodInfos.Last());
+							intersectionPoints.Add(punctureTable.PunctureInfos.Last());
 							// RegularIntersection also takes the label by value, so the counter is
 							// advanced here, and only when a puncture was actually added.
 							++intersectionLabels;
@@ -197,14 +197,14 @@ namespace Weltalor.Solving
 					{
 						// For a prism intersectee, the two punctures raised to the second base are
 						// joined to show the section on the upper base.
-						HLine aa = new HLine(first.Base2Probod, second.Base2Probod, string.Empty, auxPen);
+						HLine aa = new HLine(first.Base2Puncture, second.Base2Puncture, string.Empty, auxPen);
 						allShapes.Add(aa);
 						toMakeInvisible.Add(aa);
 						toMakeVisible.Add(aa);
 						aa.ConvertLine2Segment();
 					}
 					
-					if (first.RegularProbod != second.RegularProbod)
+					if (first.RegularPuncture != second.RegularPuncture)
 					{
 						if (mSOLVING_DATA.Commenter != null && !mSOLVING_DATA.P2)
 							comments = mSOLVING_DATA.Commenter.P2(first, second, i1, Xi);
@@ -278,26 +278,26 @@ namespace Weltalor.Solving
 		
 		static PunctureInfo RegularIntersection(HLine malpha, Pen Pen1, int intersectionLabels,
 			HedronAbstract intersectee_1, HedronAbstract intersecter_2, int i_2, int j_1,
-			List<HShapeAbstract> allShapes, List<HShapeAbstract> toMakeInvisible, List<HShapeAbstract> toMakeVisible, PunctureTable probodTable)
+			List<HShapeAbstract> allShapes, List<HShapeAbstract> toMakeInvisible, List<HShapeAbstract> toMakeVisible, PunctureTable punctureTable)
 		{
 			Pyramid pyramid1 = intersectee_1 as Pyramid;
 			Prism prism1 = intersectee_1 as Prism;
 			
 			//the regular cross point itself: beta1 ∩ I
-			HFinitePoint probod = new HFinitePoint(malpha, intersectee_1.BaseLines[j_1], intersectionLabels + "′", Pen1.Color, mINFO.PointSize);
+			HFinitePoint puncture = new HFinitePoint(malpha, intersectee_1.BaseLines[j_1], intersectionLabels + "′", Pen1.Color, mINFO.PointSize);
 			
 			//set the 2nd line through the newly created point, which forms the rib
 			HLine rib = null;
 			// For a prism, the generator through the puncture is parallel to the lateral edges;
 			// for a pyramid, it runs to the apex.
-			if (intersectee_1 is Prism) rib = HLine.CreateParallel(prism1.PostLines[0], probod, string.Empty, Pen1);
-			else rib = new HLine(probod, pyramid1.Apex.P, string.Empty, Pen1);
+			if (intersectee_1 is Prism) rib = HLine.CreateParallel(prism1.PostLines[0], puncture, string.Empty, Pen1);
+			else rib = new HLine(puncture, pyramid1.Apex.P, string.Empty, Pen1);
 			
 			//create the 2nd point Ir at the puncture through the corresponding side
 			//of the pyramid above the intersected vertice
 			HFinitePoint Ir = new HFinitePoint(rib, intersecter_2.PostLines[i_2], intersectionLabels.ToString(), Pen1.Color, mINFO.PointSize);
 			
-			allShapes.Add(probod);
+			allShapes.Add(puncture);
 			allShapes.Add(rib);
 			allShapes.Add(Ir);
 			
@@ -311,17 +311,17 @@ namespace Weltalor.Solving
 			
 			//Conversion from whole line to segment line
 			rib.ConvertLine2Segment();
-			PunctureInfo pi = new PunctureInfo(Ir, intersecter_2, i_2, j_1, probod, Ir1_b, VisibiliyState.Visibile, true);
+			PunctureInfo pi = new PunctureInfo(Ir, intersecter_2, i_2, j_1, puncture, Ir1_b, VisibilityState.Visibile, true);
 			
 			// A regular puncture is visible only if both the piercing lateral edge and the pierced
 			// base side are visible.
 			if (!intersecter_2.PostsVisibilities[i_2] || !intersectee_1.BaseVisibilities[j_1])
-				pi.Visibility = VisibiliyState.Invisible;
-			probodTable.HedraRegularIntersection(intersecter_2, i_2, j_1, pi);
+				pi.Visibility = VisibilityState.Invisible;
+			punctureTable.HedraRegularIntersection(intersecter_2, i_2, j_1, pi);
 			intersecter_2.EdgePunctures[i_2].Add(pi);
 
-			toMakeInvisible.Add(probod, rib);
-			toMakeVisible.Add(probod, rib);
+			toMakeInvisible.Add(puncture, rib);
+			toMakeVisible.Add(puncture, rib);
 			
 			if(Ir1_b != null)
 			{
@@ -334,28 +334,28 @@ namespace Weltalor.Solving
 		
 		static void CrossIntersection(Pen Pen1, int intersectionLabels,
 			HedronAbstract intersecter_1, HedronAbstract intersectee_2, int edgeIndex1, int edgeIndex2,
-			List<HShapeAbstract> allShapes, List<HShapeAbstract> toMakeInvisible, List<HShapeAbstract> toMakeVisible, PunctureTable probodTable)
+			List<HShapeAbstract> allShapes, List<HShapeAbstract> toMakeInvisible, List<HShapeAbstract> toMakeVisible, PunctureTable punctureTable)
 		{
 			HFinitePoint Ir = intersectee_2[edgeIndex2].P;
 			Ir.Label += " ≡ " + intersectionLabels + '′';
 			
-			HFinitePoint probod = new HFinitePoint(intersecter_1.PostLines[edgeIndex1], intersectee_2.PostLines[edgeIndex2], 
+			HFinitePoint puncture = new HFinitePoint(intersecter_1.PostLines[edgeIndex1], intersectee_2.PostLines[edgeIndex2], 
 			                                            intersectionLabels.ToString(), Pen1.Color, mINFO.PointSize);
-			allShapes.Add(probod);
+			allShapes.Add(puncture);
 			++intersectionLabels;
 			
-			PunctureInfo pi = new PunctureInfo(probod, intersecter_1, edgeIndex1, edgeIndex2, Ir, VisibiliyState.Visibile, false);
+			PunctureInfo pi = new PunctureInfo(puncture, intersecter_1, edgeIndex1, edgeIndex2, Ir, VisibilityState.Visibile, false);
 			
 			// A cross puncture is visible only if both lateral edges are visible.
 			if (!intersecter_1.PostsVisibilities[edgeIndex1] || !intersectee_2.PostsVisibilities[edgeIndex2])
-				pi.Visibility = VisibiliyState.Invisible;
+				pi.Visibility = VisibilityState.Invisible;
 			
-			probodTable.CrossPoint(edgeIndex1, edgeIndex2, pi);
+			punctureTable.CrossPoint(edgeIndex1, edgeIndex2, pi);
 			intersecter_1.EdgePunctures[edgeIndex1].Add(pi);
 			intersectee_2.EdgePunctures[edgeIndex2].Add(pi);
 			
 			//important for homology!
-			mSOLVING_DATA.LineCrosses[edgeIndex1 + intersecter_1.SidesCount, edgeIndex2 + intersectee_2.SidesCount] = probod;
+			mSOLVING_DATA.LineCrosses[edgeIndex1 + intersecter_1.SidesCount, edgeIndex2 + intersectee_2.SidesCount] = puncture;
 		}
 		#endregion
 		
@@ -421,7 +421,7 @@ namespace Weltalor.Solving
 		#region ShapesIndexing
 
 		#region View3D
-		static string GenerateXmlString(HedronAbstract hedron1, HedronAbstract hedron2, PunctureTable probodTable)
+		static string GenerateXmlString(HedronAbstract hedron1, HedronAbstract hedron2, PunctureTable punctureTable)
 		{
 			View3DSceneInfo scene_All = new View3DSceneInfo("Всичко");
 			View3DSceneInfo scene_Base = new View3DSceneInfo("Само общата част");
@@ -439,28 +439,28 @@ namespace Weltalor.Solving
 				View3D_AddPrism(v3d, scene_All, (Prism)hedron2);
 
 			#region Punctures
-			var punctures = probodTable.GetIntersectionSegments();
+			var punctures = punctureTable.GetIntersectionSegments();
 			Func<HFinitePoint, NamedPoint3D> make3DPoint = null;
-			make3DPoint = probod =>
+			make3DPoint = puncture =>
 			{
 				NamedPoint3D camp;
 				
-				Point puncTableIndices = probodTable.IndicesOf(probod);
+				Point puncTableIndices = punctureTable.IndicesOf(puncture);
 				// IndicesOf packs three row kinds into Y: remainder 0 and 2 resolve against
 				// hedron1's edge X, remainder 1 against hedron2's edge Y/3. Example: Y = 7 gives
 				// remainder 1 and hedron2 edge 2.
 				int remainer = puncTableIndices.Y % 3; puncTableIndices.Y /= 3;
-				if(remainer == 0) camp = View3D_Calculate3D(hedron1, puncTableIndices.X, probod);
-				else if(remainer == 1) camp = View3D_Calculate3D(hedron2, puncTableIndices.Y, probod);
-				else camp = View3D_Calculate3D(hedron1, puncTableIndices.X, probod);
+				if(remainer == 0) camp = View3D_Calculate3D(hedron1, puncTableIndices.X, puncture);
+				else if(remainer == 1) camp = View3D_Calculate3D(hedron2, puncTableIndices.Y, puncture);
+				else camp = View3D_Calculate3D(hedron1, puncTableIndices.X, puncture);
 				
-				camp.Name = probod.Label;
+				camp.Name = puncture.Label;
 				
 				return camp;
 			};
 			// Every puncture is added as a named 3D point first, because the segments below refer
 			// to points by label.
-			foreach (var punctureInfo in probodTable.ProbodInfos)
+			foreach (var punctureInfo in punctureTable.PunctureInfos)
 				v3d.Points.Add(make3DPoint(punctureInfo.Puncture));
 			
 			foreach (var punctureInfo in punctures)
@@ -474,7 +474,7 @@ namespace Weltalor.Solving
 			#region Seg punctures
 			for (int edgeIndex = 0; edgeIndex < hedron1.SidesCount; edgeIndex++)
 			{
-				var tmp = probodTable.GetPuncturesForEdge(edgeIndex, hedron1);
+				var tmp = punctureTable.GetPuncturesForEdge(edgeIndex, hedron1);
 				// An edge with exactly two punctures contributes the segment between them, which
 				// lies inside the other solid.
 				if(tmp.Count == 2)
@@ -482,7 +482,7 @@ namespace Weltalor.Solving
 			}
 			for (int edgeIndex = 0; edgeIndex < hedron2.SidesCount; edgeIndex++)
 			{
-				var tmp = probodTable.GetPuncturesForEdge(edgeIndex, hedron2);
+				var tmp = punctureTable.GetPuncturesForEdge(edgeIndex, hedron2);
 				if(tmp.Count == 2)
 					scene_Base.Segments.Add(new List<string>{ tmp[0].Name, tmp[1].Name });
 			}
@@ -534,7 +534,7 @@ namespace Weltalor.Solving
 			scene.PrismPens.Add(new PenSpecs(prism.PenNormal));
 		}
 		
-		static NamedPoint3D View3D_Calculate3D(HedronAbstract hedra, int postIndex, HFinitePoint probod)
+		static NamedPoint3D View3D_Calculate3D(HedronAbstract hedra, int postIndex, HFinitePoint puncture)
 		{
 			FullPoint Ai = hedra[postIndex];
 			FullPoint Gi;
@@ -547,7 +547,7 @@ namespace Weltalor.Solving
 			// Example: an edge 10 long with the puncture 4 from Ai gives t = 0.4, so the 3D point
 			// is 0.6·A + 0.4·B. A zero-length projected edge divides by zero.
 			float t = (float)Ai.P.Location.Distance(Gi.P.Location);
-			t = (float)Ai.P.Location.Distance(probod.Location) / t;
+			t = (float)Ai.P.Location.Distance(puncture.Location) / t;
 			
 			Point3D A = Ai.Coords;
 			Point3D B = Gi.Coords;

@@ -59,7 +59,7 @@ namespace Weltalor.Solving
             /// runs of three-link points into segments and squares. The result is stored in mGraph,
             /// which the tangency getters read.
             /// </summary>
-            private void UnwindTable_neXT(Pen penVis, Pen penInvis)
+            private void UnwindTable(Pen penVis, Pen penInvis)
             {
                 mSchemeImage = new PunctureSchemeImage(mHedra1, mHedra2);
 
@@ -391,7 +391,7 @@ namespace Weltalor.Solving
             /// Row h2 * 3 is the cross row for side h2 of the second solid, and h1 selects the
             /// column.
             /// </summary>
-            public PunctureInfo GetProbodInfo_Cross(int h1, int h2)
+            public PunctureInfo GetCrossPunctureInfo(int h1, int h2)
             {
                 return mTable[h2 * 3, h1];
             }
@@ -471,7 +471,7 @@ namespace Weltalor.Solving
                 PunctureInfo i1, i2;
                 i1 = punctures[0];
                 i2 = punctures[1];
-                if (i1.RegularProbod || i2.RegularProbod)
+                if (i1.RegularPuncture || i2.RegularPuncture)
                     return false;
 
                 HedronAbstract otherHedron = (hedron == mSOLVING_DATA.Hedron1) ? mSOLVING_DATA.Hedron2 : mSOLVING_DATA.Hedron1;
@@ -500,7 +500,7 @@ namespace Weltalor.Solving
                 PunctureInfo i1, i2;
                 i1 = punctures[0];
                 i2 = punctures[1];
-                if (i1.RegularProbod || i2.RegularProbod)
+                if (i1.RegularPuncture || i2.RegularPuncture)
                     return null;
 
                 // Adjacency is tested on the second solid's indices when the main solid is the
@@ -523,9 +523,9 @@ namespace Weltalor.Solving
             /// True only when the edge has exactly one puncture and the line meets the base contour
             /// of the first solid fewer than two times.
             /// </summary>
-            public bool CheckForPointTangency(int edgeOfInteresetIndex, HLine vestige)
+            public bool CheckForPointTangency(int edgeOfInterestIndex, HLine vestige)
             {
-                List<PunctureInfo> punctList = mHedra1.EdgePunctures[edgeOfInteresetIndex];
+                List<PunctureInfo> punctList = mHedra1.EdgePunctures[edgeOfInterestIndex];
                 if (punctList.Count != 1)
                     return false;
 

@@ -395,7 +395,7 @@ namespace Weltalor.Solving
             /// edges take SidesCount to 2 * SidesCount - 1. Returns -1 if the line is not one of
             /// them.
             /// </summary>
-            internal override int IndexBigOfLine(HLine l)
+            internal override int IndexOfBaseLine(HLine l)
             {
                 for (int i = 0; i < this.SidesCount; i++)
                     if (l == this.BaseLines[i]) return i;
@@ -623,7 +623,7 @@ namespace Weltalor.Solving
             /// edges take SidesCount to 2 * SidesCount - 1, and second-base edges take 2 *
             /// SidesCount to 3 * SidesCount - 1. Returns -1 if the line is not one of them.
             /// </summary>
-            internal override int IndexBigOfLine(HLine l1)
+            internal override int IndexOfBaseLine(HLine l1)
             {
                 for (int i = 0; i < SidesCount; i++)
                     if (BaseLines[i] == l1) return i;
@@ -657,9 +657,9 @@ namespace Weltalor.Solving
             public HLine XAxis;
             public HLine YAxis;
             public HLine ZAxis;
-            public CoordinatedArrayNew PtX;
-            public CoordinatedArrayNew PtY;
-            public CoordinatedArrayNew PtZ;
+            public CoordinatedArray PtX;
+            public CoordinatedArray PtY;
+            public CoordinatedArray PtZ;
             public HFinitePoint HotSpot;
             /// <summary>
             /// p, q and r are the scale factors along X, Y and Z that are applied to the hedron
@@ -671,7 +671,7 @@ namespace Weltalor.Solving
             public AxisWithPoints Z;
 
             public CoordinateSystem(HFinitePoint center, HLine xax, HLine yax, HLine zax,
-                CoordinatedArrayNew ptX, CoordinatedArrayNew ptY, CoordinatedArrayNew ptZ,
+                CoordinatedArray ptX, CoordinatedArray ptY, CoordinatedArray ptZ,
                 HFinitePoint hotSpot,
                 float p, float q, float r)
             {
@@ -738,7 +738,7 @@ namespace Weltalor.Solving
             /// usings produce a single point. The new tick is placed by scaling from the points at
             /// 0 and 1, and it is labelled with its value.
             /// </summary>
-            private static void AddIfNecessary(CoordinatedArrayNew axisPts, List<float> usings, List<HShapeAbstract> allShapes)
+            private static void AddIfNecessary(CoordinatedArray axisPts, List<float> usings, List<HShapeAbstract> allShapes)
             {
                 float value;
                 for (int i = 0; i < usings.Count; i++)

@@ -96,11 +96,11 @@ namespace Weltalor.Solving
             {
                 if (hedra1 != Hedron1)
                 {
-                    return new Point(Hedron2.IndexBigOfLine(l1), Hedron1.IndexBigOfLine(l2));
+                    return new Point(Hedron2.IndexOfBaseLine(l1), Hedron1.IndexOfBaseLine(l2));
                 }
                 else
                 {
-                    return new Point(Hedron2.IndexBigOfLine(l2), Hedron1.IndexBigOfLine(l1));
+                    return new Point(Hedron2.IndexOfBaseLine(l2), Hedron1.IndexOfBaseLine(l1));
                 }
             }
         }
@@ -481,37 +481,37 @@ namespace Weltalor.Solving
 
         private class PunctureInfo
         {
-            public bool RegularProbod;
+            public bool RegularPuncture;
             public HFinitePoint Puncture;
             public int OwnIndex;
             public int OtherIndex;
-            public HFinitePoint BaseProbod;
-            public HFinitePoint Base2Probod;
-            public VisibiliyState Visibility;
+            public HFinitePoint BasePuncture;
+            public HFinitePoint Base2Puncture;
+            public VisibilityState Visibility;
             public HedronAbstract OwnerHedron;
             /// <summary>
-            /// The constructors chain; BaseProbod and Base2Probod stay null unless the longer
+            /// The constructors chain; BasePuncture and Base2Puncture stay null unless the longer
             /// overloads are used.
             /// </summary>
-            public PunctureInfo(HFinitePoint probod, HedronAbstract owner, int ownIndex, int otherIndex, VisibiliyState vis, bool regular)
+            public PunctureInfo(HFinitePoint puncture, HedronAbstract owner, int ownIndex, int otherIndex, VisibilityState vis, bool regular)
             {
-                RegularProbod = regular;
-                Puncture = probod;
+                RegularPuncture = regular;
+                Puncture = puncture;
                 OwnerHedron = owner;
                 OwnIndex = ownIndex;
                 OtherIndex = otherIndex;
                 Visibility = vis;
             }
-            public PunctureInfo(HFinitePoint probod, HedronAbstract owner, int ownIndex, int otherIndex, HFinitePoint baseProbod, VisibiliyState vis, bool regular):
-                this(probod, owner, ownIndex, otherIndex, vis, regular)
+            public PunctureInfo(HFinitePoint puncture, HedronAbstract owner, int ownIndex, int otherIndex, HFinitePoint basePuncture, VisibilityState vis, bool regular):
+                this(puncture, owner, ownIndex, otherIndex, vis, regular)
             {
-                this.BaseProbod = baseProbod;
+                this.BasePuncture = basePuncture;
             }
 
-            public PunctureInfo(HFinitePoint probod, HedronAbstract owner, int ownIndex, int otherIndex, HFinitePoint baseProbod, HFinitePoint base2Probod, VisibiliyState vis, bool regular) :
-                this(probod, owner, ownIndex, otherIndex, baseProbod, vis, regular)
+            public PunctureInfo(HFinitePoint puncture, HedronAbstract owner, int ownIndex, int otherIndex, HFinitePoint basePuncture, HFinitePoint base2Puncture, VisibilityState vis, bool regular) :
+                this(puncture, owner, ownIndex, otherIndex, basePuncture, vis, regular)
             {
-                this.Base2Probod = base2Probod;
+                this.Base2Puncture = base2Puncture;
             }
 
             public string Name
@@ -699,7 +699,7 @@ namespace Weltalor.Solving
             }
 
             public abstract int LinesCount { get;}
-            internal abstract int IndexBigOfLine(HLine l1);
+            internal abstract int IndexOfBaseLine(HLine l1);
             public abstract bool IsHedraPoint(HFinitePoint p);
             public abstract FullPoint GetUpperBasePoint(int index);
 
@@ -747,7 +747,7 @@ namespace Weltalor.Solving
                         // When both punctures are not regular, the segment stays visible if the
                         // two indices are neighbours in cyclic order over N sides, for example 0
                         // and N-1.
-                        if (p1.RegularProbod == false && p2.RegularProbod == false)
+                        if (p1.RegularPuncture == false && p2.RegularPuncture == false)
                         {
                             int index1, index2, N;
 
@@ -803,7 +803,7 @@ namespace Weltalor.Solving
                         // An invisible first puncture means the stretch from it towards the base
                         // end is hidden. If the base point lies inside the other solid's contour,
                         // the hidden stretch runs all the way to the base point.
-                        if (EdgePunctures[j][0].Visibility == VisibiliyState.Invisible)
+                        if (EdgePunctures[j][0].Visibility == VisibilityState.Invisible)
                         {
                             HFinitePoint p1 = null;
                             if (Util.IsItInsidePolygon(BasePoints[j].P, otherHedron.ContourPoints))
@@ -855,7 +855,7 @@ namespace Weltalor.Solving
                         // Same as above for the upper end: an invisible second puncture hides the
                         // stretch towards the upper point, up to that point or to the nearer
                         // contour crossing.
-                        if(EdgePunctures[j][1].Visibility == VisibiliyState.Invisible)
+                        if(EdgePunctures[j][1].Visibility == VisibilityState.Invisible)
                         {
                             HFinitePoint p2 = null;
                             if (Util.IsItInsidePolygon(GetUpperBasePoint(j).P, otherHedron.ContourPoints))

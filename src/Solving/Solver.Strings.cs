@@ -319,21 +319,21 @@ namespace Weltalor.Solving
 					string isectFace, ctPunct1, ctPunct2;
 					HedronAbstract objectIntersected, planeObject;
 					// In PyrPrism order the edge belongs to the pyramid and β cuts the prism in a
-					// parallelogram built from BaseProbod and Base2Probod of both punctures.
+					// parallelogram built from BasePuncture and Base2Puncture of both punctures.
 					// Otherwise the edge belongs to the prism and β cuts the pyramid in a triangle
-					// closed by the apex. In that case Base2Probod is not read.
+					// closed by the apex. In that case Base2Puncture is not read.
 					if (order == IntersectionOrder.PyrPrism)
 					{
-						isectFace = String.Format("призмата в успоредника {0}{1}{2}{3}", punct1.BaseProbod.Label, punct2.BaseProbod.Label, punct2.Base2Probod.Label, punct1.Base2Probod.Label);
-						ctPunct1 = punct1.BaseProbod.Label + punct1.Base2Probod.Label;
-						ctPunct2 = punct2.BaseProbod.Label + punct2.Base2Probod.Label;
+						isectFace = String.Format("призмата в успоредника {0}{1}{2}{3}", punct1.BasePuncture.Label, punct2.BasePuncture.Label, punct2.Base2Puncture.Label, punct1.Base2Puncture.Label);
+						ctPunct1 = punct1.BasePuncture.Label + punct1.Base2Puncture.Label;
+						ctPunct2 = punct2.BasePuncture.Label + punct2.Base2Puncture.Label;
 						objectIntersected = plane1; planeObject = plane2;
 					}
 					else
 					{
-						isectFace = String.Format("пирамидата в △{0}{1}{2}", pyr.Apex.Name_Prime, punct1.BaseProbod.Label, punct2.BaseProbod.Label);
-						ctPunct1 = punct1.BaseProbod.Label + pyr.Apex.Name_Prime;
-						ctPunct2 = punct2.BaseProbod.Label + pyr.Apex.Name_Prime;
+						isectFace = String.Format("пирамидата в △{0}{1}{2}", pyr.Apex.Name_Prime, punct1.BasePuncture.Label, punct2.BasePuncture.Label);
+						ctPunct1 = punct1.BasePuncture.Label + pyr.Apex.Name_Prime;
+						ctPunct2 = punct2.BasePuncture.Label + pyr.Apex.Name_Prime;
 						objectIntersected = plane2; planeObject = plane1;
 					}
 
@@ -344,7 +344,7 @@ namespace Weltalor.Solving
 					string intersectPrism = String.Format("Нека {0}′β пресича страните на основата {1} в точките {2} и {3}. Следователно равнината β сече {4}, а точките " + Environment.NewLine +
 						"{5}={6}∩{7} и " + Environment.NewLine +
 						"{8}={6}∩{9}" + Environment.NewLine +
-						"са търсените прободи.", pl2.Char, planeObject.BaseName_Prime, punct1.BaseProbod.Label, punct2.BaseProbod.Label, isectFace, punct1.Puncture.Label, objectIntersected.PostEdgeNames_Primes[i1], ctPunct1, punct2.Puncture.Label, ctPunct2);
+						"са търсените прободи.", pl2.Char, planeObject.BaseName_Prime, punct1.BasePuncture.Label, punct2.BasePuncture.Label, isectFace, punct1.Puncture.Label, objectIntersected.PostEdgeNames_Primes[i1], ctPunct1, punct2.Puncture.Label, ctPunct2);
 					return intersectPrism;
 				}
 

@@ -560,7 +560,7 @@ namespace Weltalor.Solving
 
             // Every puncture point recorded in the table during the passes is hidden and queued,
             // so the final picture can show all of them together.
-            foreach (var info in punctureTable.ProbodInfos)
+            foreach (var info in punctureTable.PunctureInfos)
             {
                 info.Puncture.Visibility = ShapeVisibility.Invisible;
                 toMakeVisible.Add(info.Puncture);

@@ -347,9 +347,9 @@ namespace Weltalor.Solving
 
             HFinitePoint y1 = new HFinitePoint(arcZ, y, "1", temp.Color, true, mINFO.PointSize);
 
-            CoordinatedArrayNew oX1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oY1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oZ1 = new CoordinatedArrayNew();
+            CoordinatedArray oX1 = new CoordinatedArray();
+            CoordinatedArray oY1 = new CoordinatedArray();
+            CoordinatedArray oZ1 = new CoordinatedArray();
             oX1[0] = oY1[0] = oZ1[0] = o;
             oX1[1] = x1;
             oY1[1] = y1;
@@ -381,9 +381,9 @@ namespace Weltalor.Solving
 
             HFinitePoint y1 = new HFinitePoint(arcZ, y, "1", temp.Color, true, mINFO.PointSize);
 
-            CoordinatedArrayNew oX1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oY1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oZ1 = new CoordinatedArrayNew();
+            CoordinatedArray oX1 = new CoordinatedArray();
+            CoordinatedArray oY1 = new CoordinatedArray();
+            CoordinatedArray oZ1 = new CoordinatedArray();
             oX1[0] = oY1[0] = oZ1[0] = o;
             oX1[1] = x1;
             oY1[1] = y1;
@@ -426,9 +426,9 @@ namespace Weltalor.Solving
 
             allShapes.Add(o, z, z1, arcZ, z_1, arcM1, x1, y1, x, y);
 
-            CoordinatedArrayNew oX1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oY1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oZ1 = new CoordinatedArrayNew();
+            CoordinatedArray oX1 = new CoordinatedArray();
+            CoordinatedArray oY1 = new CoordinatedArray();
+            CoordinatedArray oZ1 = new CoordinatedArray();
             oX1[0] = oY1[0] = oZ1[0] = o;
 
             oX1[1] = x1;
@@ -479,9 +479,9 @@ namespace Weltalor.Solving
 
             allShapes.Add(o, z, z1, arcZ, z_1, arcM1, z0z_1, _x, _y, x, y, xu, yr);
 
-            CoordinatedArrayNew oX1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oY1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oZ1 = new CoordinatedArrayNew();
+            CoordinatedArray oX1 = new CoordinatedArray();
+            CoordinatedArray oY1 = new CoordinatedArray();
+            CoordinatedArray oZ1 = new CoordinatedArray();
             oX1[0] = oY1[0] = oZ1[0] = o;
 
             oX1[1] = xu;
@@ -559,9 +559,9 @@ namespace Weltalor.Solving
 
             allShapes.Add(x7, y7);
 
-            CoordinatedArrayNew oX1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oY1 = new CoordinatedArrayNew();
-            CoordinatedArrayNew oZ1 = new CoordinatedArrayNew();
+            CoordinatedArray oX1 = new CoordinatedArray();
+            CoordinatedArray oY1 = new CoordinatedArray();
+            CoordinatedArray oZ1 = new CoordinatedArray();
             oX1[0] = oY1[0] = oZ1[0] = o;
 
             oX1[1] = x7;
