@@ -52,9 +52,9 @@ namespace Weltalor.Solving
 				else is_hedron2_point_on_plane1 = x => x.Location.IsPointOnLine_Approx(alpha2);
 			}
 			
-			Func<HFinitePoint, HLine, bool> is_hedron2point_on_plane_or_gwas_line;
-			if(planer_1 is HFinitePoint) is_hedron2point_on_plane_or_gwas_line = (x, y) => x.Location.IsPointAngleClose(y, ((HFinitePoint)planer_1).Location);
-			else is_hedron2point_on_plane_or_gwas_line = (x, y) => x.Location.IsPointOnLine_Approx(y);
+			Func<HFinitePoint, HLine, bool> is_point_on_plane_line;
+			if(planer_1 is HFinitePoint) is_point_on_plane_line = (x, y) => x.Location.IsPointAngleClose(y, ((HFinitePoint)planer_1).Location);
+			else is_point_on_plane_line = (x, y) => x.Location.IsPointOnLine_Approx(y);
 			
 			HFinitePoint plane2_as_point = planer_2 as HFinitePoint;
 			Action<HLine, HFinitePoint> resizeAlpha1;
@@ -147,20 +147,20 @@ namespace Weltalor.Solving
 						// creating a second one.
 						if(hedron2IsFirstintersectee)//attention when mixing hedrons, secondInformation will be stacked, so references are kept
 						{
-							PunctureInfo camp1 = punctureTable.GetCrossPunctureInfo(j2, i1);
-							if(intersectee_2 is Prism) camp1.Base2Puncture = prism_2.BasePoints2[j2].P;
-							intersectionPoints.Add(camp1);
+							PunctureInfo puncture = punctureTable.GetCrossPunctureInfo(j2, i1);
+							if(intersectee_2 is Prism) puncture.Base2Puncture = prism_2.BasePoints2[j2].P;
+							intersectionPoints.Add(puncture);
 						}
 						else
 						{
-							// Cross Intersection - we know that line segment +alpha1 pierces +ій ръб
+							// Cross Intersection - we know that line segment +alpha1 pierces the i-th edge
 							CrossIntersection(auxPen, intersectionLabels++, intersecter_1, intersectee_2, i1, j2, allShapes, toMakeInvisible, toMakeVisible, punctureTable);
-							PunctureInfo camp1 = punctureTable.PunctureInfos.Last();
+							PunctureInfo puncture = punctureTable.PunctureInfos.Last();
 							
 							//Raise the height of the puncture point to the same height as the cross point, when the prism base vertex is touched by the line
-							if(intersectee_2 is Prism) camp1.Base2Puncture = prism_2.BasePoints2[j2].P;
+							if(intersectee_2 is Prism) puncture.Base2Puncture = prism_2.BasePoints2[j2].P;
 							
-							intersectionPoints.Add(camp1);
+							intersectionPoints.Add(puncture);
 						}
 					}
 					else if (!is_hedron2_point_on_plane1(intersectee_2[j1].P))
@@ -234,7 +234,7 @@ namespace Weltalor.Solving
 				
 				PunctureInfo[] arealIntersectedBySegment = null;
 				
-				if (PunctureTable.CheckForArealIntersection(intersecter_1, i1, alpha1, is_hedron2point_on_plane_or_gwas_line))
+				if (PunctureTable.CheckForArealIntersection(intersecter_1, i1, alpha1, is_point_on_plane_line))
 				{
 					if (!hedron2IsFirstintersectee)
 					{
@@ -440,23 +440,22 @@ namespace Weltalor.Solving
 
 			#region Punctures
 			var punctures = punctureTable.GetIntersectionSegments();
-			Func<HFinitePoint, NamedPoint3D> make3DPoint = null;
-			make3DPoint = puncture =>
+			Func<HFinitePoint, NamedPoint3D> make3DPoint = puncture =>
 			{
-				NamedPoint3D camp;
+				NamedPoint3D point3D;
 				
 				Point puncTableIndices = punctureTable.IndicesOf(puncture);
 				// IndicesOf packs three row kinds into Y: remainder 0 and 2 resolve against
 				// hedron1's edge X, remainder 1 against hedron2's edge Y/3. Example: Y = 7 gives
 				// remainder 1 and hedron2 edge 2.
-				int remainer = puncTableIndices.Y % 3; puncTableIndices.Y /= 3;
-				if(remainer == 0) camp = View3D_Calculate3D(hedron1, puncTableIndices.X, puncture);
-				else if(remainer == 1) camp = View3D_Calculate3D(hedron2, puncTableIndices.Y, puncture);
-				else camp = View3D_Calculate3D(hedron1, puncTableIndices.X, puncture);
+				int remainder = puncTableIndices.Y % 3; puncTableIndices.Y /= 3;
+				if(remainder == 0) point3D = View3D_Calculate3D(hedron1, puncTableIndices.X, puncture);
+				else if(remainder == 1) point3D = View3D_Calculate3D(hedron2, puncTableIndices.Y, puncture);
+				else point3D = View3D_Calculate3D(hedron1, puncTableIndices.X, puncture);
 				
-				camp.Name = puncture.Label;
+				point3D.Name = puncture.Label;
 				
-				return camp;
+				return point3D;
 			};
 			// Every puncture is added as a named 3D point first, because the segments below refer
 			// to points by label.

@@ -63,14 +63,14 @@ namespace Weltalor.Solving
             {
                 mSchemeImage = new PunctureSchemeImage(mHedra1, mHedra2);
 
-                List<SchemePurePoint> allPOintsList = new List<SchemePurePoint>();
+                List<SchemePurePoint> allPoints = new List<SchemePurePoint>();
                 // Points are added row by row, so list order follows table order. The pair loop
                 // below depends on that only through which point's offset table is used.
                 for (var r = 0; r < mRowMax; r++)
                     for (var c = 0; c < mColMax; c++)
                     {
                         PunctureInfo pi = mTable[r, c];
-                        if (pi != null) allPOintsList.Add(new SchemePurePoint(pi, new Point(c, r), mColMax, mRowMax));
+                        if (pi != null) allPoints.Add(new SchemePurePoint(pi, new Point(c, r), mColMax, mRowMax));
                     }
 
                 // The widest column offset in the three tables. Any column difference beyond it is
@@ -88,9 +88,9 @@ namespace Weltalor.Solving
                 // Each unordered pair is tested once (j < i). Only the offset table of point i is
                 // checked, so whether a pair links depends on which of the two comes later in the
                 // list.
-                for (int i = allPOintsList.Count - 1; i >= 1; i--)
+                for (int i = allPoints.Count - 1; i >= 1; i--)
                 {
-                    Point indices = allPOintsList[i].Indices;
+                    Point indices = allPoints[i].Indices;
                     Point[] currentPointDirX;
 
                     // The row's position inside its group of three picks the offset table.
@@ -103,7 +103,7 @@ namespace Weltalor.Solving
 
                     for (var j = i - 1; j >= 0; j--)
                     {
-                        Point thatIndices = allPOintsList[j].Indices;
+                        Point thatIndices = allPoints[j].Indices;
                         Point checkedIndices = new Point(thatIndices.X - indices.X, thatIndices.Y - indices.Y);
 
                         // The table is cyclic. With mColMax = 5, columns 0 and 4 give a difference
@@ -135,25 +135,25 @@ namespace Weltalor.Solving
 
                             // Links are always stored on both sides. BreakConnection later relies
                             // on that and throws when a link is missing on either side.
-                            allPOintsList[i].Neighbours.Add(allPOintsList[j]);
-                            allPOintsList[j].Neighbours.Add(allPOintsList[i]);
+                            allPoints[i].Neighbours.Add(allPoints[j]);
+                            allPoints[j].Neighbours.Add(allPoints[i]);
                         }
                     }
                 }
 
-                mSchemeImage.DrawPunctures(allPOintsList);
-                mSchemeImage.DrawLines(allPOintsList);
+                mSchemeImage.DrawPunctures(allPoints);
+                mSchemeImage.DrawLines(allPoints);
 
                 // Lines are created from the raw point graph before any points are merged into
                 // segments or squares.
-                CreateLines(allPOintsList, penVis, penInvis);
+                CreateLines(allPoints, penVis, penInvis);
 
                 List<SchemeLogicalPoint> allLogicPointsList = new List<SchemeLogicalPoint>();
                 // Every pass removes at least the candidate, so this loop ends once the list is
                 // empty.
-                while (allPOintsList.Count != 0)
+                while (allPoints.Count != 0)
                 {
-                    SchemePurePoint candidate = allPOintsList[0];
+                    SchemePurePoint candidate = allPoints[0];
                     // A point with exactly three links starts a chain of three-link points. The
                     // chain's length decides what it becomes: 2 gives a segment, 4 gives a square,
                     // and any other length throws.
@@ -161,7 +161,7 @@ namespace Weltalor.Solving
                     {
                         List<SchemePurePoint> segment = new List<SchemePurePoint>(2);
                         segment.Add(candidate);
-                        allPOintsList.Remove(candidate);
+                        allPoints.Remove(candidate);
 
                         SchemePurePoint currentPoint = candidate;
 
@@ -190,7 +190,7 @@ namespace Weltalor.Solving
                             SchemeLogicalPoint.BreakConnection(currentPoint, thrNeighbour);
                             currentPoint = thrNeighbour;
                             segment.Add(currentPoint);
-                            allPOintsList.Remove(currentPoint);
+                            allPoints.Remove(currentPoint);
                         }
 
                         // For a square, this cuts the closing link from the last point back to the
@@ -217,7 +217,7 @@ namespace Weltalor.Solving
                         // Any point that does not have three links stays as a single point in the
                         // graph.
                         allLogicPointsList.Add(candidate);
-                        allPOintsList.Remove(candidate);
+                        allPoints.Remove(candidate);
                     }
                 }
 

@@ -127,12 +127,12 @@ namespace Weltalor.Solving
                                 ref p1, ref p2, ref test1, ref test2);
                             // For a vertical edge the points are compared by X instead of Y, so
                             // that the ordering still separates them.
-                            bool dot_x = BaseLines[i].IsVertical();
+                            bool vertical = BaseLines[i].IsVertical();
                             // Picks the contour line whose crossing lies on the side of the
                             // outside endpoint. The crossings are ordered the same way as the
                             // direction from the inside point toward the outside point.
-                            HLine cut1 = Util.Greater(BasePoints[ii].P.Location, BasePoints[i].P.Location, dot_x) ==
-                                        Util.Greater(p1, p2, dot_x) ? test1 : test2;
+                            HLine cut1 = Util.Greater(BasePoints[ii].P.Location, BasePoints[i].P.Location, vertical) ==
+                                        Util.Greater(p1, p2, vertical) ? test1 : test2;
                             var ind = mSOLVING_DATA.GetHedraCrossIndex(this, BaseLines[i], otherHedron, cut1);
                             HFinitePoint firstPt;
                             if (mSOLVING_DATA.LineCrosses[ind.Y, ind.X] == null)
@@ -150,11 +150,11 @@ namespace Weltalor.Solving
                     {
                             Util.IntersectLineWithContour(BaseLines[i], otherHedron.ContourLines, otherHedron.ContourPoints,
                                 ref p1, ref p2, ref test1, ref test2);
-                            bool dot_x = BaseLines[i].IsVertical();
+                            bool vertical = BaseLines[i].IsVertical();
                             // This mirrors the previous branch with the endpoints swapped, because
                             // here BasePoints[ii] is the one inside.
-                            HLine cut1 = Util.Greater(BasePoints[i].P.Location, BasePoints[ii].P.Location, dot_x) ==
-                                        Util.Greater(p1, p2, dot_x) ? test1 : test2;
+                            HLine cut1 = Util.Greater(BasePoints[i].P.Location, BasePoints[ii].P.Location, vertical) ==
+                                        Util.Greater(p1, p2, vertical) ? test1 : test2;
                             var ind = mSOLVING_DATA.GetHedraCrossIndex(this, BaseLines[i], otherHedron, cut1);
                             HFinitePoint firstPt;
                             if (mSOLVING_DATA.LineCrosses[ind.Y, ind.X] == null)
