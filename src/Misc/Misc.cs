@@ -58,7 +58,7 @@ namespace Weltalor.Misc
         }
 
         /// <summary>
-        /// Because PenSpecs is a struct, Acquire and CopyCat change only the variable they are
+        /// Because PenSpecs is a struct, Acquire and CopyFrom change only the variable they are
         /// called on. Called on a value returned by a property or indexer, they change a temporary
         /// copy.
         /// </summary>
@@ -79,7 +79,7 @@ namespace Weltalor.Misc
             set { Color = System.Drawing.ColorTranslator.FromHtml(value); }
         }
 
-        public void CopyCat(PenSpecs penspecs)
+        public void CopyFrom(PenSpecs penspecs)
         {
             Color = penspecs.Color;
             Width = penspecs.Width;

@@ -50,7 +50,7 @@ namespace Weltalor.Solving
             /// Only the apex and base points are taken, and BasePoints is shared with the source
             /// rather than copied; type and pens stay unchanged.
             /// </summary>
-            public void CopyCat(HedronInfo pyr)
+            public void CopyFrom(HedronInfo pyr)
             {
                 this.A0 = pyr.A0;
                 this.BasePoints = pyr.BasePoints;
@@ -181,17 +181,17 @@ namespace Weltalor.Solving
         /// Copies pen settings and point size only; hedra and coordinate system are left unchanged.
         /// All four pens on both objects must already exist.
         /// </summary>
-        public void CopyCat(SolvingInfoCollection sinfoc)
+        public void CopyFrom(SolvingInfoCollection sinfoc)
         {
             this.mIntersectionPen.Imitate(sinfoc.mIntersectionPen);
             this.mIntrsctn_Invsbl_Pen.Imitate(sinfoc.mIntrsctn_Invsbl_Pen);
             this.mPen_Aux1.Imitate(sinfoc.mPen_Aux1);
             this.mPen_Aux2.Imitate(sinfoc.mPen_Aux2);
 
-            this.PenSpecs_Aux1.CopyCat(sinfoc.PenSpecs_Aux1);
-            this.PenSpecs_Aux2.CopyCat(sinfoc.PenSpecs_Aux2);
-            this.PenSpecs_Intersection.CopyCat(sinfoc.PenSpecs_Intersection);
-            this.PenSpecs_Intrsctn_Invsbl.CopyCat(sinfoc.PenSpecs_Intrsctn_Invsbl);
+            this.PenSpecs_Aux1.CopyFrom(sinfoc.PenSpecs_Aux1);
+            this.PenSpecs_Aux2.CopyFrom(sinfoc.PenSpecs_Aux2);
+            this.PenSpecs_Intersection.CopyFrom(sinfoc.PenSpecs_Intersection);
+            this.PenSpecs_Intrsctn_Invsbl.CopyFrom(sinfoc.PenSpecs_Intrsctn_Invsbl);
 
             this.PointSize = sinfoc.PointSize;
         }
