@@ -369,8 +369,8 @@ namespace Weltalor.Solving
 			{
 				// Three rows per side of the second solid, one for each kind of puncture; a solid
 				// with 5 sides gives 15 rows. Columns are indexed by sides of the first solid.
-				mRowMax = 3 * (int)hedra2.SidesCount;
-				mColMax = (int)hedra1.SidesCount;
+				mRowMax = 3 * hedra2.SidesCount;
+				mColMax = hedra1.SidesCount;
 
 				mTable = new PunctureInfo[mRowMax, mColMax];
 				mHedra1 = hedra1;

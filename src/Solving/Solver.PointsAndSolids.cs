@@ -298,7 +298,7 @@ namespace Weltalor.Solving
 				Point3D point = fp.Coords;
 				// fp is skipped explicitly because it may already be in history. Matching it would
 				// assign fp.P2 from itself while it is still null.
-				if (point.X == pointInHistory.Coords.X && point.Z == pointInHistory.Coords.Z && (object)pointInHistory != (object)fp)
+				if (point.X == pointInHistory.Coords.X && point.Z == pointInHistory.Coords.Z && pointInHistory != fp)
 				{
 					if (pointInHistory.P2 != null)
 					{

@@ -433,7 +433,7 @@ namespace Weltalor.Solving
                 public PointF Indices2Coordinates(Point indices)
                 {
                     float x = (indices.X + 1) * gapX;
-                    float y = ((int)(indices.Y / 3) + 1) * gapY;
+                    float y = (indices.Y / 3 + 1) * gapY;
                     switch (indices.Y % 3)
                     {
                         case (int)PointType.TypeHorizontal:
