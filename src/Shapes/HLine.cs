@@ -346,13 +346,13 @@ namespace Weltalor.Shapes
                 int index = mMarkersExisting.IndexOf(markerPoint);
                 // The insert goes before the marker's sorted index, so the copy becomes the piece
                 // just before the marker and the original pen stays with the piece after it.
-                mStyles.Insert(index, (ObservablePen)mStyles[index].Clone());
+                mStyles.Insert(index, mStyles[index].Clone());
                 Call_ExistingStylesCountChanged();
             }
             else
             {
                 int index = mStyles.Count;
-                mStyles.Insert(index, (ObservablePen)mStyles[index - 1].Clone());
+                mStyles.Insert(index, mStyles[index - 1].Clone());
             }
 
 
