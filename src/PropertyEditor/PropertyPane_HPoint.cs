@@ -40,7 +40,7 @@ namespace Weltalor.PropertyEditor
         {
             ddcpPointColor.SelectedColor = mSelectedPoint.Color;
             // A size not in sSizes gives -1, which leaves the combo with no selection.
-            cbbSize.SelectedIndex = GetIndexOf(cbbSize, (float)mSelectedPoint.Size);
+            cbbSize.SelectedIndex = GetIndexOf(cbbSize, mSelectedPoint.Size);
         }
         private void ddcpPointColor_SelectedColorChanged(object sender, EventArgs e)
         {

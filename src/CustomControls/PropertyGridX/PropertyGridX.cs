@@ -1836,13 +1836,13 @@ namespace Weltalor.CustomControls.PropertyGridX
                 Name.Width = split.Panel1.Width;
                 Name.ReadOnly = true;
                 Name.BackColor = SystemColors.Window;
-                Name.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right));
+                Name.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
                 Editor = editor;
                 // The editor takes the label's height and one pixel less than the right panel's
                 // width.
                 Editor.Size = new Size(split.Panel2.Width - 1, Name.Height);
-                Editor.Anchor = ((AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right));
+                Editor.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 
                 Activate(split);
             }
