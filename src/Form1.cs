@@ -116,11 +116,11 @@ namespace Weltalor
                 if (ListWrapper.SelectedShapes_Count == 0)
                     return;
                 if (tool == tsbMove)
-                    ListWrapper.StartTranforming_Move(e.Location, drArea);
+                    ListWrapper.StartTransforming_Move(e.Location, drArea);
                 else if (tool == tsbRotate)
-                    ListWrapper.StartTranforming_Rotate(e.Location, drArea);
+                    ListWrapper.StartTransforming_Rotate(e.Location, drArea);
                 else
-                    ListWrapper.StartTranforming_Scale(e.Location, drArea);
+                    ListWrapper.StartTransforming_Scale(e.Location, drArea);
             }
             else
             {

@@ -115,7 +115,7 @@ namespace Weltalor
             uds.MouseDown(e);
         }
 
-        public static void StartTranforming_Move(Point initPt, DrawingArea drArea)
+        public static void StartTransforming_Move(Point initPt, DrawingArea drArea)
         {
             mTransformer = TransformerMove.Mover;
             // Works on a copy of the selection, so later selection changes do not alter the
@@ -126,7 +126,7 @@ namespace Weltalor
             // A synthetic press at initPt starts the transformation from that point.
             mTransformer.MouseDown(new MouseEventArgs(MouseButtons.None, 0, initPt.X, initPt.Y, 0));
         }
-        public static void StartTranforming_Rotate(Point initPt, DrawingArea drArea)
+        public static void StartTransforming_Rotate(Point initPt, DrawingArea drArea)
         {
             mTransformer = TransformerRotate.Rotator;
             var l = new List<HShapeAbstract>();
@@ -134,7 +134,7 @@ namespace Weltalor
             mTransformer.SetTarget(l, drArea);
             mTransformer.MouseDown(new MouseEventArgs(MouseButtons.None, 0, initPt.X, initPt.Y, 0));
         }
-        public static void StartTranforming_Scale(Point initPt, DrawingArea drArea)
+        public static void StartTransforming_Scale(Point initPt, DrawingArea drArea)
         {
             mTransformer = TransformerScale.Scaler;
             var l = new List<HShapeAbstract>();

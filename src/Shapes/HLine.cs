@@ -969,8 +969,8 @@ namespace Weltalor.Shapes
                         PointF v1 = new PointF(ray1.X - tip.X, ray1.Y - tip.Y), v2 = new PointF(ray2.X - tip.X, ray2.Y - tip.Y);
                         // The angles are brought into [0, 2π) so they can be compared with the
                         // stored mABAngle0 and mABAngle1.
-                        double angle1 = (v1.VectorAngle() + (float)(Math.PI * 2)) % (float)(Math.PI * 2); //in range [0, 2pi)
-                        double angle2 = (v2.VectorAngle() + (float)(Math.PI * 2)) % (float)(Math.PI * 2); //in range [0, 2pi)
+                        double angle1 = (v1.VectorAngle() + MathSG.PIx2) % MathSG.PIx2; //in range [0, 2pi)
+                        double angle2 = (v2.VectorAngle() + MathSG.PIx2) % MathSG.PIx2; //in range [0, 2pi)
                         // Only one ray point is expected to move between rebuilds. If its ray
                         // sweeps across the other ray, the bisector moves to the other side of the
                         // angle. The stored angle is then refreshed so the next rebuild compares
