@@ -130,8 +130,8 @@ namespace Weltalor.Shapes
             if (Selected)
             {
                 // These outlines sit at the same 4-pixel margin that HitTest accepts.
-                HEllipse.DrawEllipse(drArea, O.Location, RadA + 4f, RadB + 4f, SinA, CosA, drArea.HighlightPen);
-                HEllipse.DrawEllipse(drArea, O.Location, RadA - 4f, RadB - 4f, SinA, CosA, drArea.HighlightPen);
+                HEllipse.DrawEllipse(drArea, O.Location, RadA + SelectionDistance, RadB + SelectionDistance, SinA, CosA, drArea.HighlightPen);
+                HEllipse.DrawEllipse(drArea, O.Location, RadA - SelectionDistance, RadB - SelectionDistance, SinA, CosA, drArea.HighlightPen);
             }
 
             int N = this.mMarkersExisting.Count;
@@ -272,7 +272,7 @@ namespace Weltalor.Shapes
 
         override public bool HitTest(float x, float y)//returns true if (x, y) lies near the hum (a little bit farther or a little bit closer
         {
-            float margin = 4; //in pixels
+            float margin = SelectionDistance; //in pixels
 
             x -= O.X;
             y -= O.Y;
