@@ -20,9 +20,9 @@ namespace Weltalor.Transformers
 		{
 		}
 
-		public override void SetTarget(List<HShapeAbstract> actions, DrawingArea drArea)
+		public override void SetTarget(List<HShapeAbstract> shapes, DrawingArea drArea)
 		{
-			mTargets = actions;
+			mTargets = shapes;
 		}
 
 		#region Interface impl
@@ -38,8 +38,8 @@ namespace Weltalor.Transformers
 			float dx = e.X - oldPoint.X;
 			float dy = e.Y - oldPoint.Y;
 
-			foreach (HShapeAbstract action in mTargets)
-				action.Move(dx, dy, e.X, e.Y);
+			foreach (HShapeAbstract shape in mTargets)
+				shape.Move(dx, dy, e.X, e.Y);
 
 			// The delta is incremental, so each Move call gets only the step since the last event.
 			oldPoint = e.Location;
