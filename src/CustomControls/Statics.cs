@@ -54,7 +54,7 @@ namespace Weltalor.CustomControls
 		public static Bitmap Rainbow = null;
 		public static Bitmap TransparencyImage = null;
 		public static Bitmap TransparencyGrid = null;
-		public static TextureBrush TranparencyBrush = null;
+		public static TextureBrush TransparencyBrush = null;
 		/// <summary>
 		/// This initializer runs before the static constructor and creates a real ComboBox handle
 		/// just to measure its button. One pixel is taken off the measured width.
@@ -90,14 +90,14 @@ namespace Weltalor.CustomControls
 				g.FillRectangle(Brushes.Gray, thirdSize.Width, thirdSize.Height, thirdSize.Width, thirdSize.Height);
 			}
 
-			TranparencyBrush = new TextureBrush(TransparencyGrid);
+			TransparencyBrush = new TextureBrush(TransparencyGrid);
 
 			// The strip is 13 grid tiles wide, which is 208 by 16 pixels.
 			TransparencyImage = new Bitmap(13 * TransparencyGrid.Width, TransparencyGrid.Height);
 
 			using (Graphics g = Graphics.FromImage(TransparencyImage))
 			{
-				g.FillRectangle(TranparencyBrush, 0, 0, TransparencyImage.Width, TransparencyImage.Height);
+				g.FillRectangle(TransparencyBrush, 0, 0, TransparencyImage.Width, TransparencyImage.Height);
 			}
 
 			// The rainbow has 6 segments of 255 steps each, 1530 pixels in total. Each step moves

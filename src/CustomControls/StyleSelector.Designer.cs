@@ -73,7 +73,7 @@ namespace Weltalor.CustomControls
             this.dropDownColorPicker1.SpecialIndex = 0;
             this.dropDownColorPicker1.TabIndex = 3;
             this.dropDownColorPicker1.Text = "dropDownColorPicker1";
-            this.dropDownColorPicker1.SelectedColorChanged += new System.EventHandler(this.colorPickerCombobox1_SelectedIndexChanged);
+            this.dropDownColorPicker1.SelectedColorChanged += new System.EventHandler(this.dropDownColorPicker1_SelectedColorChanged);
             // 
             // StyleSelector
             // 

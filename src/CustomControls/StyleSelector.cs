@@ -114,7 +114,7 @@ namespace Weltalor.CustomControls
             mSelectedPen.DashStyle = cB_PenDashStyle.SelectedDashStyle;
         }
 
-        private void colorPickerCombobox1_SelectedIndexChanged(object sender, EventArgs e)
+        private void dropDownColorPicker1_SelectedColorChanged(object sender, EventArgs e)
         {
             // As with width, the event fires first and the pen is updated after it.
             if (_ColorChanged != null)

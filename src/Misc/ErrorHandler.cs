@@ -17,7 +17,7 @@ namespace Weltalor.Misc
 		string _strDetails;
 		string _strClassName;
 		string _strMethodName;
-		DateTime _dtOccuranceTime = new DateTime();
+		DateTime _dtOccurrenceTime = new DateTime();
 
 		public ErrorHandler() { }
 
@@ -31,7 +31,7 @@ namespace Weltalor.Misc
 		/// <param name="details">Details abt the error, if any</param>
 		public ErrorHandler(DateTime time, string className, string methodName, string errorMessage, string details)
 		{
-			_dtOccuranceTime = time;
+			_dtOccurrenceTime = time;
 			_strClassName = className;
 			_strDetails = details;
 			_strErrorMessage = errorMessage;

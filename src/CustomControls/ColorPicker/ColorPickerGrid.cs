@@ -27,23 +27,20 @@ namespace Weltalor.CustomControls.ColorPicker
         {
             get
             {
-                // Seven gaps sit between eight cells, so the literal must follow cCellCountX (and
-                // cCellCountY below). With Width 200: gap 4, indent 2, so (200 - 4 - 28) / 8 = 21
-                // pixels per cell.
-                float totalGap = 7 * pGapX; // gap is repeated 7 times in each row
+                // A gap sits between each two cells of a row (and of a column below). With Width
+                // 200: gap 4, indent 2, so (200 - 4 - 28) / 8 = 21 pixels per cell.
+                float totalGap = (cCellCountX - 1) * pGapX;
                 float totalFree = Width - 2 * pLeftRightIndent - totalGap;
-                float sizeX = totalFree / cCellCountX;
-                return sizeX;
+                return totalFree / cCellCountX;
             }
         }
         private float pCellSizeY
         {
             get
             {
-                float totalGap = 7 * pGapY; // gap is repeated 7 times in each column
+                float totalGap = (cCellCountY - 1) * pGapY;
                 float totalFree = Height - 2 * pTopBottomIndent - totalGap;
-                float sizeY = totalFree / cCellCountY;
-                return sizeY;
+                return totalFree / cCellCountY;
             }
         }
 

@@ -356,25 +356,25 @@ namespace Weltalor.CustomControls.PropertyGridX
             for (int i = 0, n = mSelectedObjects.Length; i < n; i++)
                 types.AddUnique(mSelectedObjects[i].GetType());
 
-            var commonCVA = GetVerbs(types[0]);
+            var commonVerbs = GetVerbs(types[0]);
             for (int i = 1, n = types.Count; i < n; i++)
             {
                 var verbs = GetVerbs(types[i]);
-                for (int j = 0; j < commonCVA.Count; j++)
+                for (int j = 0; j < commonVerbs.Count; j++)
                 {
                     // After RemoveAt the next element shifts into slot j, so j is stepped back to
                     // test it.
-                    if (verbs.IndexOf(x => x.CommandClass == commonCVA[j].CommandClass) == -1)
+                    if (verbs.IndexOf(x => x.CommandClass == commonVerbs[j].CommandClass) == -1)
                     {
-                        commonCVA.RemoveAt(j);
+                        commonVerbs.RemoveAt(j);
                         j--;
                     }
                 }
             }
 
-            for (int i = 0, n = commonCVA.Count; i < n; i++)
+            for (int i = 0, n = commonVerbs.Count; i < n; i++)
             {
-                var verb = (AVerb)Activator.CreateInstance(commonCVA[i].CommandClass);
+                var verb = (AVerb)Activator.CreateInstance(commonVerbs[i].CommandClass);
                 mCommonVerbs.Add(new VerbLinkPair(this, verb));
             }
         }
