@@ -439,7 +439,7 @@ namespace Weltalor.Solving
 				View3D_AddPrism(v3d, scene_All, (Prism)hedron2);
 
 			#region Punctures
-			var punctures = punctureTable.GetIntersectionSegments();
+			var segments = punctureTable.GetIntersectionSegments();
 			Func<HFinitePoint, NamedPoint3D> make3DPoint = puncture =>
 			{
 				NamedPoint3D point3D;
@@ -462,28 +462,25 @@ namespace Weltalor.Solving
 			foreach (var punctureInfo in punctureTable.PunctureInfos)
 				v3d.Points.Add(make3DPoint(punctureInfo.Puncture));
 			
-			foreach (var punctureInfo in punctures)
-			{
-				var tmp = new List<string>(2); tmp.Add(punctureInfo.Point1.Label, punctureInfo.Point2.Label);
-				scene_All.Segments.Add(tmp);
-			}
+			foreach (var segment in segments)
+				scene_All.Segments.Add(new List<string> { segment.Point1.Label, segment.Point2.Label });
 			scene_Base.Segments.AddRange(scene_All.Segments);
 			#endregion
 			
 			#region Seg punctures
 			for (int edgeIndex = 0; edgeIndex < hedron1.SidesCount; edgeIndex++)
 			{
-				var tmp = punctureTable.GetPuncturesForEdge(edgeIndex, hedron1);
+				var edgePunctures = punctureTable.GetPuncturesForEdge(edgeIndex, hedron1);
 				// An edge with exactly two punctures contributes the segment between them, which
 				// lies inside the other solid.
-				if(tmp.Count == 2)
-					scene_Base.Segments.Add(new List<string>{ tmp[0].Name, tmp[1].Name });
+				if(edgePunctures.Count == 2)
+					scene_Base.Segments.Add(new List<string>{ edgePunctures[0].Name, edgePunctures[1].Name });
 			}
 			for (int edgeIndex = 0; edgeIndex < hedron2.SidesCount; edgeIndex++)
 			{
-				var tmp = punctureTable.GetPuncturesForEdge(edgeIndex, hedron2);
-				if(tmp.Count == 2)
-					scene_Base.Segments.Add(new List<string>{ tmp[0].Name, tmp[1].Name });
+				var edgePunctures = punctureTable.GetPuncturesForEdge(edgeIndex, hedron2);
+				if(edgePunctures.Count == 2)
+					scene_Base.Segments.Add(new List<string>{ edgePunctures[0].Name, edgePunctures[1].Name });
 			}
 			#endregion
 			
