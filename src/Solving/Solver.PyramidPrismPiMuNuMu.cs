@@ -9,7 +9,7 @@ namespace Weltalor.Solving
 {
     public static partial class Solver
     {
-        #region Piramidi and Prizmi
+        #region Pyramids and Prisms
         private static void Solving_PyramidPrismPiMu(
             Pyramid pyr, Prism prism,
             CoordinateSystem cSystem, List<FullPoint> history,

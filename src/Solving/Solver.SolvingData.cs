@@ -187,7 +187,7 @@ namespace Weltalor.Solving
 
         private partial class PunctureTable
         {
-            #region Punture Table Building
+            #region Puncture Table Building
             private partial class PunctureSchemeData
             {
                 public Brush PointBrush = Brushes.Black;

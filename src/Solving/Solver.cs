@@ -97,7 +97,7 @@ namespace Weltalor.Solving
                 }
                 #endregion
 
-                #region set lable to prime points of side 1 of pyramid 2
+                #region set label to prime points of side 1 of pyramid 2
 
                 if (object.ReferenceEquals(pyramid2.Apex.P, pyramid2.Apex.P1))
                     pyramid2.Apex.P.Label = pyramid2.Apex.Name_Prime;
@@ -182,7 +182,7 @@ namespace Weltalor.Solving
                 fr = Replayer.CreateFrame_NoNode(allShapes[allShapes.Count - 1], allShapes);
                 fr.Comments = Strings.HedraCreatedComment();
 
-                #region set label to prime points of side 1, apex was created in CreatePryamid()
+                #region set label to prime points of side 1, apex was created in CreatePyramid()
 
                 if (object.ReferenceEquals(pPyramid.Apex.P, pPyramid.Apex.P1))
                     pPyramid.Apex.P.Label = pPyramid.Apex.Name_Prime;
@@ -194,7 +194,7 @@ namespace Weltalor.Solving
                 }
                 #endregion
 
-                #region set label to prime points of side 1 of pris
+                #region set label to prime points of side 1 of prism
 
                 for (int i = 0; i < pPrism.SidesCount; i++)
                 {
