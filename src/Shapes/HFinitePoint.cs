@@ -21,7 +21,7 @@ namespace Weltalor.Shapes
     [CommandVerb(typeof(VerbHFinitePointDetachAsMarker))]
     public class HFinitePoint : HPoint
     {
-        #region Tyeps
+        #region Types
 
         public class LocationEventArgs
         {
