@@ -104,7 +104,7 @@ namespace Weltalor.Misc
             double E = ell.Coefs[4];
             double F = ell.Coefs[5];
 
-            #region chemputa
+            #region computation
             // Example: for the unit circle as Coefs {1, 0, 1, 0, 0, -1} and the line through the
             // origin with DX = -1, DY = 0, W = 2 and T = 0.5, so positive is (-1, 0) and negative
             // is (1, 0).

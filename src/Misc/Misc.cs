@@ -96,7 +96,7 @@ namespace Weltalor.Misc
             return pen;
         }
 
-        #region overrided funcitons for HashTable
+        #region overridden functions for Hashtable
 
         /// <summary>
         /// Falls back to ValueType's field-wise comparison over the same three fields that == uses.
