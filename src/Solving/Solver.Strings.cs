@@ -428,8 +428,7 @@ namespace Weltalor.Solving
 					}
 					Plane pl1 = Plane.GetPlane(h1.WhichPlane());
 					Plane pl2 = Plane.GetPlane(h2.WhichPlane());
-					var step1Simple = String.Format("Нека σ е спомагателната равнина на околния ръб {0} на {1}. Тъй като {2}та диря на σ не пресича основата на {3}, то следва че σ не го пресича и следователно околният ръб {0} няма обща точка с {3}.",h1.PostEdgeNames[i1], h2.Name, pl2.NthF, prism.Name);
-					return step1Simple;
+					return String.Format("Нека σ е спомагателната равнина на околния ръб {0} на {1}. Тъй като {2}та диря на σ не пресича основата на {3}, то следва че σ не го пресича и следователно околният ръб {0} няма обща точка с {3}.",h1.PostEdgeNames[i1], h2.Name, pl2.NthF, prism.Name);
 				}
 
 				/// <summary>
