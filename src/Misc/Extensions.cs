@@ -126,8 +126,7 @@ namespace Weltalor.Misc
         {
             float a, b, c;
             line.GetCoefficients(out a, out b, out c);
-            float u = a * p.X + b * p.Y + c;
-            return u;
+            return a * p.X + b * p.Y + c;
         }
         public static bool IsPointOnLine_Approx(this PointF p, HLine line)
         {

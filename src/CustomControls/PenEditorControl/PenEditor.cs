@@ -35,8 +35,7 @@ namespace Weltalor.CustomControls.PenEditorControl
         {
             get
             {
-                PenSpecs penSpecs = new PenSpecs(dropDownColorPicker1.SelectedColor, cB_PenWidth.SelectedWidth, cB_PenDashStyle.SelectedDashStyle);
-                return penSpecs;
+                return new PenSpecs(dropDownColorPicker1.SelectedColor, cB_PenWidth.SelectedWidth, cB_PenDashStyle.SelectedDashStyle);
             }
         }
 
